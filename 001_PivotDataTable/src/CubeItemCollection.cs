@@ -1,0 +1,130 @@
+ using System;
+using System.Collections;
+using System.Windows.Forms;
+
+namespace PivotDataTable
+{
+	internal class CubeItemCollection : CollectionBase
+	{
+        private static TopComparer comparer = new TopComparer();
+
+        private CubeItem m_Owner;	//父节点
+
+        public CubeItemCollection(CubeItem parent){
+            m_Owner = parent;
+        }
+        //父节点
+        public CubeItem Owner {
+            get {
+                return m_Owner;
+            }
+        }
+
+        /// <summary>
+        /// Keeps the list sorted by key in the chosen direction; the same direction must be used
+        /// for every add and lookup on one collection, or the binary search gives wrong results.
+        /// </summary>
+        public CubeItem Add(ItemKey key, bool sortAscending) {
+            CubeItem node = new CubeItem(m_Owner, key);
+            int num;
+            if (sortAscending) {
+                num = base.InnerList.BinarySearch(key, PaintHelper.AscendingState);
+            }
+            else {
+                num = base.InnerList.BinarySearch(key, PaintHelper.DescendingState);
+            }
+            // A non-negative result means the key is already present; duplicates are refused
+            // rather than inserted.
+            if (num >= 0) {
+                throw new CubeException(ResourceText.GetErrorMessage("DuplicateKeyValue", new object[0]));
+            }
+            // A failed BinarySearch returns the complement of the insertion point, so ~num is
+            // where the key keeps the list sorted.
+            num = ~num;
+            base.InnerList.Insert(num, node);
+            return node;
+        }
+
+        public CubeItem Add(ItemKey key) {
+            return this.Add(key, true);
+        }
+
+        public void Add(CubeItem node, bool sortAscending) {
+            int num;
+            if (sortAscending) {
+                num = base.InnerList.BinarySearch(node.Key, PaintHelper.AscendingState);
+            }
+            else {
+                num = base.InnerList.BinarySearch(node.Key, PaintHelper.DescendingState);
+            }
+            if (num >= 0) {
+                throw new CubeException(ResourceText.GetErrorMessage("DuplicateKeyValue", new object[0]));
+            }
+            num = ~num;
+            base.InnerList.Insert(num, node);
+        }
+
+        public void Add(CubeItem node) {
+            this.Add(node, true);
+        }
+
+        /// <summary>
+        /// Returns null when the key is missing instead of throwing.
+        /// </summary>
+        public CubeItem this[ItemKey key, bool sortAscending] {
+            get {
+                int index;
+                if (sortAscending) {
+                    index = base.InnerList.BinarySearch(key, PaintHelper.AscendingState);
+                }
+                else {
+                    index = base.InnerList.BinarySearch(key, PaintHelper.DescendingState);
+                }
+                if (index < 0) {
+                    return null;
+                }
+                return (CubeItem) base.InnerList[index];
+            }
+        }
+
+        public CubeItem this[ItemKey key] {
+            get {
+                return this[key, true];
+            }
+        }
+
+        public CubeItem this[int index] {
+            get {
+                return (CubeItem)base.InnerList[index];
+            }
+        }
+        /// <summary>
+        /// Finds the item whose rows contain screen position y. On an inexact match, steps back to
+        /// the item starting above y, then moves forward if y is at or past that item's bottom.
+        /// E.g. tops 0, 20, 40 with height 20 and y = 25: ~index is 2, back to 1, 25 &lt; 40 so 1.
+        /// An empty list gives 0, and y past the last bottom gives Count.
+        /// </summary>
+        public int FindInsertIndex(int y) {
+            int index = base.InnerList.BinarySearch(y, CubeItemCollection.comparer);
+            if (index < 0) {
+                index = ~index;
+                if (index > 0) {
+                    index--;
+                }
+                if (index < base.Count) {
+                    if (y >= this[index].Bounds.Bottom) {
+                        index++;
+                    }
+                }
+            }
+            return index;
+        }
+
+        /// <summary>
+        /// Flips the order in place; the key lookups must then use the other sort direction.
+        /// </summary>
+        public void Reverse() {
+            base.InnerList.Reverse();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+ using System;
+using System.Collections;
+
+namespace PivotDataTable {
+    internal class TopComparer : IComparer {
+        public TopComparer() {
+        }
+
+        /// <summary>
+        /// Compares an item with a plain Y coordinate, not with another item, so it only suits
+        /// searches whose key is an int.
+        /// </summary>
+        [DoNotObfuscate]
+        public int Compare(object _x, object _y) {
+            CubeItem x = (CubeItem)_x;
+            int y = (int)_y;
+            return x.Bounds.Top.CompareTo(y);
+        }
+    }
+}
