@@ -107,7 +107,7 @@ namespace PivotDataTable {
 			CubeFieldCollection fromCollection = null;
 			int index = 0;
 			if(IsMeasure) {
-				if(Cube.Measures.wd(DataColumn) < 0) {
+				if(Cube.Measures.IndexOfColumn(DataColumn) < 0) {
 					// Numeric columns are summed and all others are counted.
 					if(PaintHelper.IsNumericType(DataColumn.DataType)) {
 						Cube.Measures.Add(DataColumn, AggregationType.Total);

@@ -6,7 +6,7 @@ namespace PivotDataTable
 	internal class CubeItem
 	{
 		private CubeField m_Field;
-        private ItemKey m_Key;
+        private KeyItem m_Key;
 		private CubeItemCollection m_SubNodes;		
 		private CubeItemCollection m_VisibleSubNodes;
 		private CubeItem m_ParentNode;
@@ -17,7 +17,7 @@ namespace PivotDataTable
         /// Both child collections are created with this item as owner, so items added through them
         /// get this item as parent.
         /// </summary>
-        public CubeItem(CubeItem parent, ItemKey key) {
+        public CubeItem(CubeItem parent, KeyItem key) {
             m_ParentNode = parent;
             m_Key = key;
 
@@ -43,13 +43,13 @@ namespace PivotDataTable
 			}
 		}
 
-		public Dimension Summary {
+		public PivotLayout Summary {
 			get {
 				return Field.Dimension;
 			}
 		}
 
-		public ItemKey Key {
+		public KeyItem Key {
 			get {
 				return m_Key;
 			}

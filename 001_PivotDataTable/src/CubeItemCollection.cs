@@ -24,7 +24,7 @@ namespace PivotDataTable
         /// Keeps the list sorted by key in the chosen direction; the same direction must be used
         /// for every add and lookup on one collection, or the binary search gives wrong results.
         /// </summary>
-        public CubeItem Add(ItemKey key, bool sortAscending) {
+        public CubeItem Add(KeyItem key, bool sortAscending) {
             CubeItem node = new CubeItem(m_Owner, key);
             int num;
             if (sortAscending) {
@@ -45,7 +45,7 @@ namespace PivotDataTable
             return node;
         }
 
-        public CubeItem Add(ItemKey key) {
+        public CubeItem Add(KeyItem key) {
             return this.Add(key, true);
         }
 
@@ -71,7 +71,7 @@ namespace PivotDataTable
         /// <summary>
         /// Returns null when the key is missing instead of throwing.
         /// </summary>
-        public CubeItem this[ItemKey key, bool sortAscending] {
+        public CubeItem this[KeyItem key, bool sortAscending] {
             get {
                 int index;
                 if (sortAscending) {
@@ -87,7 +87,7 @@ namespace PivotDataTable
             }
         }
 
-        public CubeItem this[ItemKey key] {
+        public CubeItem this[KeyItem key] {
             get {
                 return this[key, true];
             }

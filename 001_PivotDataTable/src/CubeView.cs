@@ -27,13 +27,13 @@ namespace PivotDataTable
         private System.Data.DataTable m_dataTableContent;
         private int m_rowHeight;
         private int m_dataCellWidth;
-        private CubeLayoutMetrics m_layoutMetrics;
+        private LayoutMetrics m_layoutMetrics;
         private GridLayout m_regions;
         private bool m_isLayoutInitialized = false;
         private IMouseHandler m_mouseHandler = null;
         private int m_rowIndex = 0;
         private int m_colIndex = 1;
-        private PivotAxisCollection m_axes;
+        private PivotLayoutCollection m_axes;
         private CubeFieldCollection m_pageFields;
         private MeasureCollection m_dataFields;
         private CellStore m_cellIndex;
@@ -60,15 +60,15 @@ namespace PivotDataTable
             SetStyle(ControlStyles.DoubleBuffer, true);
             SetStyle(ControlStyles.ResizeRedraw, true);
 
-            m_axes = new PivotAxisCollection(this);
-            Axes.AddAxis();
-            Axes.AddAxis();
+            m_axes = new PivotLayoutCollection(this);
+            Axes.AddLayout();
+            Axes.AddLayout();
 
-            Dimension pageDimension = new Dimension(this);
+            PivotLayout pageDimension = new PivotLayout(this);
             m_pageFields = new CubeFieldCollection(pageDimension);
             m_dataFields = new MeasureCollection(this);
             m_cellIndex = new CellStore(this);
-            m_layoutMetrics = new CubeLayoutMetrics(this);
+            m_layoutMetrics = new LayoutMetrics(this);
             m_regions = new GridLayout(this);
 
             UpdateLayout();
@@ -230,14 +230,14 @@ namespace PivotDataTable
                     m_dataTableContent = value;
 
                     // Unused references to columns in removed table will cause problem...
-                    Axes.ClearFields();
+                    Axes.ResetLayouts();
                     PageFields.Clear();
                     Measures.Clear();
                     CellIndex.ClearCells();
 
                     ResumeConfig();
 
-                    PivotControl.MainPanel.FieldPanel.FieldList.RefreshFields();
+                    PivotControl.MainPanel.Bottom.FieldList.RebuildItems();
                 }
             }
         }
@@ -281,7 +281,7 @@ namespace PivotDataTable
 
             for (int i = 0; i < Axes.Count; i++)
             {
-                Axes[i].Reset();
+                Axes[i].ClearNodes();
             }
 
             CellIndex.ClearCells();
@@ -296,17 +296,17 @@ namespace PivotDataTable
                 // Register the items of all axis fields.
                 for (int axisIndex = 0; axisIndex < Axes.Count; axisIndex++)
                 {
-                    Dimension axis = Axes[axisIndex];
+                    PivotLayout axis = Axes[axisIndex];
                     if (axis.Fields.Count > 0)
                     {
                         CubeItem parentItem = axis.RootNode;
                         for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                         {
                             object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                            ItemKey itemKey = axis.Fields[fieldIndex].Sorts[o];
+                            KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
                             if (itemKey == null)
                             {
-                                itemKey = axis.Fields[fieldIndex].Sorts.Add(o);
+                                itemKey = axis.Fields[fieldIndex].Sorts.AddKey(o);
                             }
 
                             CubeItem childItem = parentItem.ChildItems[itemKey];
@@ -324,10 +324,10 @@ namespace PivotDataTable
                 for (int i = 0; i < PageFields.Count; i++)
                 {
                     object o = dataRow[PageFields[i].DataColumn];
-                    ItemKey itemKey = PageFields[i].Sorts[o];
+                    KeyItem itemKey = PageFields[i].Sorts[o];
                     if (itemKey == null)
                     {
-                        itemKey = PageFields[i].Sorts.Add(o);
+                        itemKey = PageFields[i].Sorts.AddKey(o);
                     }
                 }
 
@@ -342,7 +342,7 @@ namespace PivotDataTable
 
             for (int i = 0; i < Axes.Count; i++)
             {
-                Axes[i].RebuildItems();
+                Axes[i].RebuildLayout();
             }
         }
 
@@ -362,7 +362,7 @@ namespace PivotDataTable
                         cell = CellIndex.GetOrCreateCell(cellPath);
                         for (int i = 0; i < Measures.Count; i++)
                         {
-                            cell.MeasureValues.Add(Measures[i]);
+                            cell.MeasureValues.AddMeasure(Measures[i]);
                         }
                     }
                     cell.Rows.Add(dataRow);
@@ -398,7 +398,7 @@ namespace PivotDataTable
 
             for (int i = 0; i < Axes.Count; i++)
             {
-                Axes[i].ResetFiltered();
+                Axes[i].ResetLayout();
             }
 
             CellIndex.ClearCells();
@@ -420,7 +420,7 @@ namespace PivotDataTable
 
             for (int i = 0; i < Axes.Count; i++)
             {
-                Axes[i].RebuildItems();
+                Axes[i].RebuildLayout();
             }
         }
 
@@ -428,12 +428,12 @@ namespace PivotDataTable
         {
             for (int axisIndex = 0; axisIndex < Axes.Count; axisIndex++)
             {
-                Dimension axis = Axes[axisIndex];
+                PivotLayout axis = Axes[axisIndex];
                 for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                 {
                     object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                    ItemKey itemKey = axis.Fields[fieldIndex].Sorts[o];
-                    if (itemKey != null && !itemKey.IsVisible)
+                    KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
+                    if (itemKey != null && !itemKey.IsEnabled)
                     {
                         return true;
                     }
@@ -443,8 +443,8 @@ namespace PivotDataTable
             for (int i = 0; i < PageFields.Count; i++)
             {
                 object o = dataRow[PageFields[i].DataColumn];
-                ItemKey itemKey = PageFields[i].Sorts[o];
-                if (itemKey != null && !itemKey.IsVisible)
+                KeyItem itemKey = PageFields[i].Sorts[o];
+                if (itemKey != null && !itemKey.IsEnabled)
                 {
                     return true;
                 }
@@ -457,7 +457,7 @@ namespace PivotDataTable
         {
             for (int axisIndex = 0; axisIndex < Axes.Count; axisIndex++)
             {
-                Dimension axis = Axes[axisIndex];
+                PivotLayout axis = Axes[axisIndex];
                 itemPath[axisIndex] = axis.RootNode;
                 if (axis.Fields.Count > 0)
                 {
@@ -465,13 +465,13 @@ namespace PivotDataTable
                     for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                     {
                         object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                        ItemKey itemKey = axis.Fields[fieldIndex].Sorts[o];
+                        KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
                         CubeItem item = parentItem.SubItems[itemKey, axis.Fields[fieldIndex].Ascending];
                         if (item == null)
                         {
                             item = parentItem.ChildItems[itemKey];
                             parentItem.SubItems.Add(item, axis.Fields[fieldIndex].Ascending);
-                            axis.Fields[fieldIndex].Members.Add(item);
+                            axis.Fields[fieldIndex].Members.AddItem(item);
                         }
                         parentItem = item;
                     }
@@ -484,7 +484,7 @@ namespace PivotDataTable
 
         public void UpdateVerticalScroll()
         {
-            int rowCount = LayoutMetrics.RowRange.Height;
+            int rowCount = LayoutMetrics.DataSize.Height;
             if (rowCount < 2)
             {
                 vScrollBar.Enabled = false;
@@ -503,7 +503,7 @@ namespace PivotDataTable
 
         public void UpdateHorizontalScroll()
         {
-            int columnCount = LayoutMetrics.ColumnRange.Height;
+            int columnCount = LayoutMetrics.DataSize.Width;
             if (columnCount < 2)
             {
                 hScrollBar.Enabled = false;
@@ -544,7 +544,7 @@ namespace PivotDataTable
         {
             get 
             {
-                return RowAxis.Items;
+                return RowAxis.VisibleNodes;
             }
         }
 		
@@ -552,11 +552,11 @@ namespace PivotDataTable
         {
             get 
             {
-                return ColumnAxis.Items;
+                return ColumnAxis.VisibleNodes;
             }
         }
 
-        public CubeLayoutMetrics LayoutMetrics
+        public LayoutMetrics LayoutMetrics
         {
             get
             {
@@ -623,7 +623,7 @@ namespace PivotDataTable
             {
                 clip = g.Clip;
                 g.IntersectClip(Regions.PageArea);
-                if (LayoutMetrics.PageFieldCount > 0)
+                if (LayoutMetrics.PageLevels > 0)
                 {
                     for (int i = 0; i < PageFields.Count; i++)
                     {
@@ -644,7 +644,7 @@ namespace PivotDataTable
             // Column fields.
             clip = g.Clip;
             g.IntersectClip(Regions.ColumnFieldArea);
-            if (LayoutMetrics.ColumnHeaderRows > 0)
+            if (LayoutMetrics.ColumnLevels > 0)
             {
                 for (int i = 0; i < ColumnFields.Count; i++)
                 {
@@ -662,7 +662,7 @@ namespace PivotDataTable
             g.Clip = clip;
 
             // Row fields.
-            if (LayoutMetrics.RowHeaderColumns > 0)
+            if (LayoutMetrics.RowLevels > 0)
             {
                 clip = g.Clip;
                 g.IntersectClip(Regions.RowFieldArea);
@@ -695,12 +695,12 @@ namespace PivotDataTable
             {
                 clip = g.Clip;
                 g.IntersectClip(rowArea);
-                if (LayoutMetrics.RowHeaderColumns > 0)
+                if (LayoutMetrics.RowLevels > 0)
                 {
                     int x = rowArea.Left;
                     int y = rowArea.Top - vScrollBar.Value * RowHeight;
                     bool isDone = false;
-                    int firstIndex = RowRootNode.SubItems.FindStartIndex(vScrollBar.Value / LayoutMetrics.RowItemSpan);
+                    int firstIndex = RowRootNode.SubItems.FindInsertIndex(vScrollBar.Value / LayoutMetrics.MeasureRows);
                     for (int i = firstIndex; i < RowRootNode.SubItems.Count; i++)
                     {
                         PaintRowItem(g, RowRootNode.SubItems[i], x, y, ref isDone);
@@ -713,16 +713,16 @@ namespace PivotDataTable
                     if (!isDone && RowFields.Count > 0)
                     {
                         Rectangle totalRect = new Rectangle(x,
-                            y + (RowItems.Count - 1) * LayoutMetrics.RowItemSpan * RowHeight,
+                            y + (RowItems.Count - 1) * LayoutMetrics.MeasureRows * RowHeight,
                             RowFields[RowFields.Count - 1].Bounds.Right - RowFields[0].Bounds.Left,
-                            LayoutMetrics.RowItemSpan * RowHeight);
+                            LayoutMetrics.MeasureRows * RowHeight);
                         DrawRowTotalCaption(g, totalRect, RowRootNode);
                     }
 
-                    if (LayoutMetrics.MeasuresOnRows)
+                    if (LayoutMetrics.MeasuresInRows)
                     {
                         y = rowArea.Top;
-                        for (int row = vScrollBar.Value; row < LayoutMetrics.RowRange.Height; row++)
+                        for (int row = vScrollBar.Value; row < LayoutMetrics.DataSize.Height; row++)
                         {
                             CubeItem rowItem = (CubeItem)RowItems[row / Measures.Count];
                             int measureIndex = row % Measures.Count;
@@ -762,12 +762,12 @@ namespace PivotDataTable
             {
                 clip = g.Clip;
                 g.IntersectClip(columnArea);
-                if (LayoutMetrics.ColumnHeaderRows > 0)
+                if (LayoutMetrics.ColumnLevels > 0)
                 {
                     int x = columnArea.Left;
                     int y = columnArea.Top + RowHeight;
                     int scrollOffset = 0;
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         int groupCount = hScrollBar.Value / Measures.Count;
                         scrollOffset = Measures.TotalWidth * groupCount;
@@ -783,7 +783,7 @@ namespace PivotDataTable
                     x -= scrollOffset;
 
                     bool isDone = false;
-                    int firstIndex = ColumnRootNode.SubItems.FindStartIndex(hScrollBar.Value / LayoutMetrics.ColumnItemSpan);
+                    int firstIndex = ColumnRootNode.SubItems.FindInsertIndex(hScrollBar.Value / LayoutMetrics.MeasureColumns);
                     for (int i = firstIndex; i < ColumnRootNode.SubItems.Count; i++)
                     {
                         PaintColumnItem(g, ColumnRootNode.SubItems[i], x, y, ref isDone);
@@ -796,7 +796,7 @@ namespace PivotDataTable
                     if (!isDone && ColumnFields.Count > 0)
                     {
                         int totalX = x;
-                        if (LayoutMetrics.MeasuresOnColumns)
+                        if (LayoutMetrics.MeasuresInColumns)
                         {
                             totalX += Measures.TotalWidth * (ColumnItems.Count - 1);
                         }
@@ -805,7 +805,7 @@ namespace PivotDataTable
                             totalX += DataCellWidth * (ColumnItems.Count - 1);
                         }
                         int totalWidth;
-                        if (LayoutMetrics.MeasuresOnColumns)
+                        if (LayoutMetrics.MeasuresInColumns)
                         {
                             totalWidth = Measures.TotalWidth;
                         }
@@ -817,11 +817,11 @@ namespace PivotDataTable
                         DrawColumnTotalCaption(g, totalRect, ColumnRootNode);
                     }
 
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         x = columnArea.Left;
                         y = columnArea.Bottom - RowHeight;
-                        for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                        for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                         {
                             CubeItem columnItem = (CubeItem)ColumnItems[column / Measures.Count];
                             int measureIndex = column % Measures.Count;
@@ -855,20 +855,20 @@ namespace PivotDataTable
                 clip = g.Clip;
                 g.IntersectClip(dataArea);
                 int y = dataArea.Top;
-                for (int row = vScrollBar.Value; row < LayoutMetrics.RowRange.Height; row++)
+                for (int row = vScrollBar.Value; row < LayoutMetrics.DataSize.Height; row++)
                 {
                     int x = dataArea.Left;
-                    for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                    for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                     {
                         int measureIndex = 0;
                         int rowIndex = row;
                         int colIndex = column;
-                        if (LayoutMetrics.MeasuresOnRows)
+                        if (LayoutMetrics.MeasuresInRows)
                         {
                             measureIndex = row % Measures.Count;
                             rowIndex = row / Measures.Count;
                         }
-                        if (LayoutMetrics.MeasuresOnColumns)
+                        if (LayoutMetrics.MeasuresInColumns)
                         {
                             measureIndex = column % Measures.Count;
                             colIndex = column / Measures.Count;
@@ -893,7 +893,7 @@ namespace PivotDataTable
                             cell = CellIndex[new CubeItem[] { columnItem, rowItem }];
                         }
 
-                        int cellWidth = LayoutMetrics.MeasuresOnColumns ? Measures[measureIndex].CaptionWidth : DataCellWidth;
+                        int cellWidth = LayoutMetrics.MeasuresInColumns ? Measures[measureIndex].CaptionWidth : DataCellWidth;
                         Rectangle cellRect = new Rectangle(x, y, cellWidth, RowHeight);
                         if (isTotal)
                         {
@@ -925,44 +925,44 @@ namespace PivotDataTable
             }
 
             // Drag feedback.
-            if (DragItem is FieldDragItem)
+            if (DragItem is ColumnDropOperation)
             {
-                FieldDragItem dragOper = (FieldDragItem)DragItem;
-                if (dragOper.IsInDataGridRect)
+                ColumnDropOperation dragOper = (ColumnDropOperation)DragItem;
+                if (dragOper.IsMeasure)
                 {
                     PaintHelper.DrawFocusFrame(g, Regions.BottomRightArea);
                     return;
                 }
-                if (dragOper.TargetFieldCollection != null)
+                if (dragOper.TargetFields != null)
                 {
-                    if (dragOper.IsOnFieldHeader)
+                    if (dragOper.IsActive)
                     {
-                        if (dragOper.IsMouseOnDivider)
+                        if (dragOper.IsReordering)
                         {
-                            PaintHelper.DrawFocusFrame(g, dragOper.TargetFieldCollection[dragOper.DropPos].Bounds);
+                            PaintHelper.DrawFocusFrame(g, dragOper.TargetFields[dragOper.TargetIndex].Bounds);
                             return;
                         }
-                        if (dragOper.DropPos < dragOper.TargetFieldCollection.Count)
+                        if (dragOper.TargetIndex < dragOper.TargetFields.Count)
                         {
-                            Rectangle fieldRect = dragOper.TargetFieldCollection[dragOper.DropPos].Bounds;
+                            Rectangle fieldRect = dragOper.TargetFields[dragOper.TargetIndex].Bounds;
                             PaintHelper.DrawDropMarker(g, fieldRect.Left, fieldRect.Top, fieldRect.Height);
                             return;
                         }
-                        Rectangle lastRect = dragOper.TargetFieldCollection[dragOper.TargetFieldCollection.Count - 1].Bounds;
+                        Rectangle lastRect = dragOper.TargetFields[dragOper.TargetFields.Count - 1].Bounds;
                         PaintHelper.DrawDropMarker(g, lastRect.Right, lastRect.Top, lastRect.Height);
                         return;
                     }
-                    if (dragOper.TargetFieldCollection == PageFields)
+                    if (dragOper.TargetFields == PageFields)
                     {
                         PaintHelper.DrawFocusFrame(g, Regions.PageArea);
                         return;
                     }
-                    if (dragOper.TargetFieldCollection == RowFields)
+                    if (dragOper.TargetFields == RowFields)
                     {
                         PaintHelper.DrawFocusFrame(g, Regions.BottomLeftArea);
                         return;
                     }
-                    if (dragOper.TargetFieldCollection == ColumnFields)
+                    if (dragOper.TargetFields == ColumnFields)
                     {
                         PaintHelper.DrawFocusFrame(g, Regions.ColumnFieldArea);
                         return;
@@ -1162,15 +1162,15 @@ namespace PivotDataTable
         private void PaintRowItem(Graphics g, CubeItem item, int x, int y, ref bool isDone)
         {
             int left = x + RowFields[item.Bounds.Left].Bounds.Left;
-            int top = y + item.Bounds.Top * LayoutMetrics.RowItemSpan * RowHeight;
+            int top = y + item.Bounds.Top * LayoutMetrics.MeasureRows * RowHeight;
             int width = RowFields[item.Bounds.Right - 1].Bounds.Right - RowFields[item.Bounds.Left].Bounds.Left;
-            int height = item.Bounds.Height * LayoutMetrics.RowItemSpan * RowHeight;
+            int height = item.Bounds.Height * LayoutMetrics.MeasureRows * RowHeight;
             Rectangle itemRect = new Rectangle(left, top, width, height);
             DrawRowItem(g, itemRect, item);
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(vScrollBar.Value / LayoutMetrics.RowItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(vScrollBar.Value / LayoutMetrics.MeasureRows);
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
                     PaintRowItem(g, item.SubItems[i], x, y, ref isDone);
@@ -1182,7 +1182,7 @@ namespace PivotDataTable
 
                 if (!isDone)
                 {
-                    height = LayoutMetrics.RowItemSpan * RowHeight;
+                    height = LayoutMetrics.MeasureRows * RowHeight;
                     Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - height,
                         RowFields[RowFields.Count - 1].Bounds.Right - itemRect.Right, height);
                     DrawRowTotalCaption(g, totalRect, item);
@@ -1202,9 +1202,9 @@ namespace PivotDataTable
         private void HitTestRowItem(CubeItem item, int x, int y, int mouseX, int mouseY, ref bool isDone, ref bool isHit)
         {
             int left = x + RowFields[item.Bounds.Left].Bounds.Left;
-            int top = y + item.Bounds.Top * LayoutMetrics.RowItemSpan * RowHeight;
+            int top = y + item.Bounds.Top * LayoutMetrics.MeasureRows * RowHeight;
             int width = RowFields[item.Bounds.Right - 1].Bounds.Right - RowFields[item.Bounds.Left].Bounds.Left;
-            int height = item.Bounds.Height * LayoutMetrics.RowItemSpan * RowHeight;
+            int height = item.Bounds.Height * LayoutMetrics.MeasureRows * RowHeight;
             Rectangle itemRect = new Rectangle(left, top, width, height);
 
             if (itemRect.Contains(mouseX, mouseY))
@@ -1213,7 +1213,7 @@ namespace PivotDataTable
                 isDone = true;
                 if (ToggleExpand(item, itemRect, mouseX, mouseY))
                 {
-                    RowAxis.RebuildItems();
+                    RowAxis.RebuildLayout();
                     UpdateLayout();
                 }
                 return;
@@ -1221,7 +1221,7 @@ namespace PivotDataTable
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(vScrollBar.Value / LayoutMetrics.RowItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(vScrollBar.Value / LayoutMetrics.MeasureRows);
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
                     HitTestRowItem(item.SubItems[i], x, y, mouseX, mouseY, ref isDone, ref isHit);
@@ -1231,7 +1231,7 @@ namespace PivotDataTable
                     }
                 }
 
-                height = LayoutMetrics.RowItemSpan * RowHeight;
+                height = LayoutMetrics.MeasureRows * RowHeight;
                 Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - height,
                     RowFields[RowFields.Count - 1].Bounds.Right - itemRect.Right, height);
                 if (totalRect.Contains(mouseX, mouseY))
@@ -1253,7 +1253,7 @@ namespace PivotDataTable
         private void HitTestColumnItem(CubeItem item, int x, int y, int mouseX, int mouseY, ref bool isDone, ref bool isHit)
         {
             int left = x;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 left += item.Bounds.Top * Measures.TotalWidth;
             }
@@ -1263,7 +1263,7 @@ namespace PivotDataTable
             }
             int top = y + item.Bounds.Left * RowHeight;
             int width;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 width = item.Bounds.Height * Measures.TotalWidth;
             }
@@ -1280,7 +1280,7 @@ namespace PivotDataTable
                 isDone = true;
                 if (ToggleExpand(item, itemRect, mouseX, mouseY))
                 {
-                    ColumnAxis.RebuildItems();
+                    ColumnAxis.RebuildLayout();
                     UpdateLayout();
                 }
                 return;
@@ -1288,7 +1288,7 @@ namespace PivotDataTable
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(hScrollBar.Value / LayoutMetrics.ColumnItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(hScrollBar.Value / LayoutMetrics.MeasureColumns);
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
                     HitTestColumnItem(item.SubItems[i], x, y, mouseX, mouseY, ref isDone, ref isHit);
@@ -1298,7 +1298,7 @@ namespace PivotDataTable
                     }
                 }
 
-                if (LayoutMetrics.MeasuresOnColumns)
+                if (LayoutMetrics.MeasuresInColumns)
                 {
                     width = Measures.TotalWidth;
                 }
@@ -1327,7 +1327,7 @@ namespace PivotDataTable
         private void PaintColumnItem(Graphics g, CubeItem item, int x, int y, ref bool isDone)
         {
             int left = x;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 left += item.Bounds.Top * Measures.TotalWidth;
             }
@@ -1337,7 +1337,7 @@ namespace PivotDataTable
             }
             int top = y + item.Bounds.Left * RowHeight;
             int width;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 width = item.Bounds.Height * Measures.TotalWidth;
             }
@@ -1351,7 +1351,7 @@ namespace PivotDataTable
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(hScrollBar.Value / LayoutMetrics.ColumnItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(hScrollBar.Value / LayoutMetrics.MeasureColumns);
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
                     PaintColumnItem(g, item.SubItems[i], x, y, ref isDone);
@@ -1363,7 +1363,7 @@ namespace PivotDataTable
 
                 if (!isDone)
                 {
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         width = Measures.TotalWidth;
                     }
@@ -1486,14 +1486,14 @@ namespace PivotDataTable
             {
                 if (DragItem != null)
                 {
-                    if (DragItem is FieldDragItem)
+                    if (DragItem is ColumnDropOperation)
                     {
-                        FieldDragItem dragOper = (FieldDragItem)DragItem;
+                        ColumnDropOperation dragOper = (ColumnDropOperation)DragItem;
                         UpdateDropTarget(e.X, e.Y);
-                        if (dragOper.IsMoved)
+                        if (dragOper.IsDirty)
                         {
                             Invalidate();
-                            dragOper.OnMouseMove();
+                            dragOper.ClearDirty();
                         }
                     }
                     else if (DragItem is MeasureDragItem)
@@ -1528,7 +1528,7 @@ namespace PivotDataTable
                 Rectangle dataArea = Regions.BottomRightArea;
                 if (!Capture)
                 {
-                    if (LayoutMetrics.RowHeaderColumns > 0)
+                    if (LayoutMetrics.RowLevels > 0)
                     {
                         for (int i = 0; i < RowFields.Count; i++)
                         {
@@ -1540,7 +1540,7 @@ namespace PivotDataTable
                             }
                         }
 
-                        if (LayoutMetrics.MeasuresOnRows)
+                        if (LayoutMetrics.MeasuresInRows)
                         {
                             Rectangle divider = new Rectangle(Measures.Bounds.Right - 2, dataArea.Top - RowHeight, 5, dataArea.Height + RowHeight);
                             if (divider.Contains(e.X, e.Y))
@@ -1560,10 +1560,10 @@ namespace PivotDataTable
                         }
                     }
 
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         int x = dataArea.Left;
-                        for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                        for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                         {
                             int measureIndex = column % Measures.Count;
                             x += Measures[measureIndex].CaptionWidth;
@@ -1579,10 +1579,10 @@ namespace PivotDataTable
                             }
                         }
                     }
-                    else if (LayoutMetrics.ColumnRange.Height > 0)
+                    else if (LayoutMetrics.DataSize.Width > 0)
                     {
                         int x = dataArea.Left;
-                        for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                        for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                         {
                             x += DataCellWidth;
                             Rectangle divider = new Rectangle(x - 2, dataArea.Top - RowHeight, 5, dataArea.Height + RowHeight);
@@ -1636,7 +1636,7 @@ namespace PivotDataTable
                 }
 
                 Rectangle dataArea = Regions.BottomRightArea;
-                if (LayoutMetrics.RowHeaderColumns > 0)
+                if (LayoutMetrics.RowLevels > 0)
                 {
                     for (int i = 0; i < RowFields.Count; i++)
                     {
@@ -1652,7 +1652,7 @@ namespace PivotDataTable
                         }
                     }
 
-                    if (LayoutMetrics.MeasuresOnRows)
+                    if (LayoutMetrics.MeasuresInRows)
                     {
                         Rectangle divider = new Rectangle(Measures.Bounds.Right - 2, dataArea.Top - RowHeight, 5, dataArea.Height + RowHeight);
                         if (divider.Contains(e.X, e.Y))
@@ -1678,10 +1678,10 @@ namespace PivotDataTable
                     }
                 }
 
-                if (LayoutMetrics.MeasuresOnColumns)
+                if (LayoutMetrics.MeasuresInColumns)
                 {
                     int x = dataArea.Left;
-                    for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                    for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                     {
                         int measureIndex = column % Measures.Count;
                         x += Measures[measureIndex].CaptionWidth;
@@ -1698,10 +1698,10 @@ namespace PivotDataTable
                         }
                     }
                 }
-                else if (LayoutMetrics.ColumnRange.Height > 0)
+                else if (LayoutMetrics.DataSize.Width > 0)
                 {
                     int x = dataArea.Left;
-                    for (int column = hScrollBar.Value; column < LayoutMetrics.ColumnRange.Height; column++)
+                    for (int column = hScrollBar.Value; column < LayoutMetrics.DataSize.Width; column++)
                     {
                         x += DataCellWidth;
                         Rectangle divider = new Rectangle(x - 2, dataArea.Top - RowHeight, 5, dataArea.Height + RowHeight);
@@ -1742,7 +1742,7 @@ namespace PivotDataTable
                     int y = rowArea.Top - vScrollBar.Value * RowHeight;
                     bool isDone = false;
                     bool isHit = false;
-                    int firstIndex = RowRootNode.SubItems.FindStartIndex(vScrollBar.Value / LayoutMetrics.RowItemSpan);
+                    int firstIndex = RowRootNode.SubItems.FindInsertIndex(vScrollBar.Value / LayoutMetrics.MeasureRows);
                     for (int i = firstIndex; i < RowRootNode.SubItems.Count; i++)
                     {
                         HitTestRowItem(RowRootNode.SubItems[i], x, y, e.X, e.Y, ref isDone, ref isHit);
@@ -1760,7 +1760,7 @@ namespace PivotDataTable
                     int x = columnArea.Left;
                     int y = columnArea.Top + RowHeight;
                     int scrollOffset;
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         int groupCount = hScrollBar.Value / Measures.Count;
                         scrollOffset = Measures.TotalWidth * groupCount;
@@ -1777,7 +1777,7 @@ namespace PivotDataTable
 
                     bool isDone = false;
                     bool isHit = false;
-                    int firstIndex = ColumnRootNode.SubItems.FindStartIndex(hScrollBar.Value / LayoutMetrics.ColumnItemSpan);
+                    int firstIndex = ColumnRootNode.SubItems.FindInsertIndex(hScrollBar.Value / LayoutMetrics.MeasureColumns);
                     for (int i = firstIndex; i < ColumnRootNode.SubItems.Count; i++)
                     {
                         HitTestColumnItem(ColumnRootNode.SubItems[i], x, y, e.X, e.Y, ref isDone, ref isHit);
@@ -1864,7 +1864,7 @@ namespace PivotDataTable
             }
         }
 
-        public PivotAxisCollection Axes
+        public PivotLayoutCollection Axes
         {
             get
             {
@@ -1872,7 +1872,7 @@ namespace PivotDataTable
             }
         }
 
-        public Dimension RowAxis
+        public PivotLayout RowAxis
         {
             get
             {
@@ -1880,7 +1880,7 @@ namespace PivotDataTable
             }
         }
 
-        public Dimension ColumnAxis
+        public PivotLayout ColumnAxis
         {
             get
             {
@@ -1957,7 +1957,7 @@ namespace PivotDataTable
 		
 		public void OnDragDrop(Point point, bool isInternal)
 		{
-            if (this.DragItem is FieldDragItem)
+            if (this.DragItem is ColumnDropOperation)
 			{
 				if( isInternal )
 				{
@@ -1970,15 +1970,15 @@ namespace PivotDataTable
 		
 		public void OnDragOver(Point point)
 		{
-            if (this.DragItem is FieldDragItem)
+            if (this.DragItem is ColumnDropOperation)
 			{
-                FieldDragItem dragOper = (FieldDragItem)this.DragItem;
+                ColumnDropOperation dragOper = (ColumnDropOperation)this.DragItem;
 				Point pt = this.PointToClient(new Point(point.X, point.Y));
 				UpdateDropTarget(pt.X, pt.Y);
-				if( dragOper.IsMoved )
+				if( dragOper.IsDirty )
 				{
 					Invalidate();
-					dragOper.OnMouseMove();
+					dragOper.ClearDirty();
 				}
 			}
 		}
@@ -2009,7 +2009,7 @@ namespace PivotDataTable
 		{
 			UpdateDragDropEffects(drgevent);
             if (drgevent.Effect != DragDropEffects.None
-                && DragItem is FieldDragItem)
+                && DragItem is ColumnDropOperation)
 			{
 				this.DragItem.Execute();
 				this.DragItem = null;
@@ -2022,15 +2022,15 @@ namespace PivotDataTable
 		{
             UpdateDragDropEffects(drgevent);
             if (drgevent.Effect != DragDropEffects.None
-                && this.DragItem is FieldDragItem)
+                && this.DragItem is ColumnDropOperation)
             {
-                FieldDragItem dragOper = (FieldDragItem)this.DragItem;
+                ColumnDropOperation dragOper = (ColumnDropOperation)this.DragItem;
 				Point pt = this.PointToClient(new Point(drgevent.X, drgevent.Y));
 				UpdateDropTarget(pt.X, pt.Y);
-				if( dragOper.IsMoved )
+				if( dragOper.IsDirty )
 				{
 					Invalidate();
-					dragOper.OnMouseMove();
+					dragOper.ClearDirty();
 				}
 			}
 		    
@@ -2042,7 +2042,7 @@ namespace PivotDataTable
             UpdateDragDropEffects(drgevent);
             if (drgevent.Effect != DragDropEffects.None)
 			{
-                DragItem = new FieldDragItem(this, GetDataColumn(drgevent), true);
+                DragItem = new ColumnDropOperation(this, GetDataColumn(drgevent), true);
 			}
 		    
 			base.OnDragEnter (drgevent);
@@ -2123,12 +2123,12 @@ namespace PivotDataTable
             }
             finally
             {
-                FieldDragItem dragOper = (FieldDragItem)DragItem;
-                dragOper.IsInDataGridRect = isInDataGridRect;
-                dragOper.TargetFieldCollection = collection;
-                dragOper.DropPos = index;
-                dragOper.IsMouseOnDivider = isMouseOnDivider;
-                dragOper.IsOnFieldHeader = isOnFieldHeader;
+                ColumnDropOperation dragOper = (ColumnDropOperation)DragItem;
+                dragOper.IsMeasure = isInDataGridRect;
+                dragOper.TargetFields = collection;
+                dragOper.TargetIndex = index;
+                dragOper.IsReordering = isMouseOnDivider;
+                dragOper.IsActive = isOnFieldHeader;
             }
 		}
 		
@@ -2322,7 +2322,7 @@ namespace PivotDataTable
         /// </summary>
         public void UpdateLayout()
 		{
-            LayoutMetrics.Compute();
+            LayoutMetrics.ComputeLayout();
             Regions.ComputeLayout();
             UpdateVerticalScroll();
             UpdateHorizontalScroll();
@@ -2390,7 +2390,7 @@ namespace PivotDataTable
 
         private void PrintRowFieldData(Graphics g, Rectangle printRect, int firstRowIndex, int rowCount)
         {
-            if (LayoutMetrics.RowHeaderColumns == 0)
+            if (LayoutMetrics.RowLevels == 0)
             {
                 Rectangle allRect = new Rectangle(printRect.Left, printRect.Top, printRect.Width, RowHeight);
                 g.DrawRectangle(Pens.Black, allRect);
@@ -2401,7 +2401,7 @@ namespace PivotDataTable
             int x = printRect.Left;
             int y = printRect.Top - firstRowIndex * RowHeight;
             bool isDone = false;
-            int firstIndex = RowRootNode.SubItems.FindStartIndex(firstRowIndex / LayoutMetrics.RowItemSpan);
+            int firstIndex = RowRootNode.SubItems.FindInsertIndex(firstRowIndex / LayoutMetrics.MeasureRows);
             for (int i = firstIndex; i < RowRootNode.SubItems.Count; i++)
             {
                 PrintRowItem(RowRootNode.SubItems[i], g, printRect, x, y, firstRowIndex, rowCount, ref isDone);
@@ -2413,9 +2413,9 @@ namespace PivotDataTable
 
             if (!isDone && RowFields.Count > 0)
             {
-                int cellTop = y + (RowItems.Count - 1) * LayoutMetrics.RowItemSpan * RowHeight;
+                int cellTop = y + (RowItems.Count - 1) * LayoutMetrics.MeasureRows * RowHeight;
                 int cellWidth = RowFields[RowFields.Count - 1].Bounds.Right - RowFields[0].Bounds.Left;
-                int cellHeight = LayoutMetrics.RowItemSpan * RowHeight;
+                int cellHeight = LayoutMetrics.MeasureRows * RowHeight;
                 int pageBottom = printRect.Top + rowCount * RowHeight;
                 Rectangle cellRect = Rectangle.FromLTRB(x, Math.Max(cellTop, printRect.Top),
                     x + cellWidth, Math.Min(cellTop + cellHeight, pageBottom));
@@ -2423,11 +2423,11 @@ namespace PivotDataTable
                 DrawCaption(g, cellRect, ResourceText.GetString("All"));
             }
 
-            if (LayoutMetrics.MeasuresOnRows)
+            if (LayoutMetrics.MeasuresInRows)
             {
                 x = Regions.BottomLeftArea.Width - Measures.Bounds.Width + printRect.Left;
                 y = printRect.Top;
-                int lastRow = Math.Min(RowItems.Count * LayoutMetrics.RowItemSpan, firstRowIndex + rowCount);
+                int lastRow = Math.Min(RowItems.Count * LayoutMetrics.MeasureRows, firstRowIndex + rowCount);
                 for (int row = firstRowIndex; row < lastRow; row++)
                 {
                     int measureIndex = row % Measures.Count;
@@ -2442,8 +2442,8 @@ namespace PivotDataTable
         private void PrintRowItem(CubeItem item, Graphics g, Rectangle printRect, int x, int y,
             int firstRowIndex, int rowCount, ref bool isDone)
         {
-            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.RowItemSpan,
-                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.RowItemSpan);
+            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.MeasureRows,
+                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.MeasureRows);
 
             int pageBottom = printRect.Top + rowCount * RowHeight;
             int cellX = x;
@@ -2457,7 +2457,7 @@ namespace PivotDataTable
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(firstRowIndex / LayoutMetrics.RowItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(firstRowIndex / LayoutMetrics.MeasureRows);
                 x += item.Field.Width;
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
@@ -2473,7 +2473,7 @@ namespace PivotDataTable
                     // Draw a rectangle and a caption as the subtotal.
                     cellX = cellRect.Right;
                     cellWidth = RowFields[RowFields.Count - 1].Bounds.Right - item.Field.Bounds.Right;
-                    int totalHeight = LayoutMetrics.RowItemSpan * RowHeight;
+                    int totalHeight = LayoutMetrics.MeasureRows * RowHeight;
                     cellTop = cellBottom - totalHeight;
                     cellRect = Rectangle.FromLTRB(cellX, Math.Max(cellTop, printRect.Top), cellX + cellWidth,
                         Math.Min(cellBottom, pageBottom));
@@ -2495,7 +2495,7 @@ namespace PivotDataTable
 
         private void PrintColumnFieldData(Graphics g, Rectangle printRect, int firstColIndex, int columnCount)
         {
-            if (LayoutMetrics.ColumnHeaderRows == 0)
+            if (LayoutMetrics.ColumnLevels == 0)
             {
                 Rectangle allRect = new Rectangle(printRect.Left, printRect.Top, DataCellWidth, RowHeight);
                 g.DrawRectangle(Pens.Black, allRect);
@@ -2505,7 +2505,7 @@ namespace PivotDataTable
 
             int x = printRect.Left;
             int scrollOffset = 0;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 int groupCount = firstColIndex / Measures.Count;
                 scrollOffset = Measures.TotalWidth * groupCount;
@@ -2523,7 +2523,7 @@ namespace PivotDataTable
             int y = printRect.Top;
             int lastColumn = firstColIndex + columnCount;
             int pageRight = x;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 int groupCount = lastColumn / Measures.Count;
                 pageRight += Measures.TotalWidth * groupCount;
@@ -2538,7 +2538,7 @@ namespace PivotDataTable
             }
 
             bool isDone = false;
-            int firstIndex = ColumnRootNode.SubItems.FindStartIndex(firstColIndex / LayoutMetrics.ColumnItemSpan);
+            int firstIndex = ColumnRootNode.SubItems.FindInsertIndex(firstColIndex / LayoutMetrics.MeasureColumns);
             for (int i = firstIndex; i < ColumnRootNode.SubItems.Count; i++)
             {
                 PrintColumnItem(ColumnRootNode.SubItems[i], g, printRect, x, y, firstColIndex, columnCount, pageRight, ref isDone);
@@ -2551,7 +2551,7 @@ namespace PivotDataTable
             if (!isDone && ColumnFields.Count > 0)
             {
                 int totalX = x;
-                if (LayoutMetrics.MeasuresOnColumns)
+                if (LayoutMetrics.MeasuresInColumns)
                 {
                     totalX += Measures.TotalWidth * (ColumnItems.Count - 1);
                 }
@@ -2560,7 +2560,7 @@ namespace PivotDataTable
                     totalX += DataCellWidth * (ColumnItems.Count - 1);
                 }
                 int totalWidth;
-                if (LayoutMetrics.MeasuresOnColumns)
+                if (LayoutMetrics.MeasuresInColumns)
                 {
                     totalWidth = Measures.TotalWidth;
                 }
@@ -2575,11 +2575,11 @@ namespace PivotDataTable
                 DrawCaption(g, cellRect, ResourceText.GetString("All"));
             }
 
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 x = printRect.Left;
                 y = printRect.Top + ColumnFields.Count * RowHeight;
-                lastColumn = Math.Min(ColumnItems.Count * LayoutMetrics.ColumnItemSpan, firstColIndex + columnCount);
+                lastColumn = Math.Min(ColumnItems.Count * LayoutMetrics.MeasureColumns, firstColIndex + columnCount);
                 for (int column = firstColIndex; column < lastColumn; column++)
                 {
                     int measureIndex = column % Measures.Count;
@@ -2595,7 +2595,7 @@ namespace PivotDataTable
             int firstColIndex, int columnCount, int pageRight, ref bool isDone)
         {
             int cellLeft = x;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 cellLeft += item.Bounds.Top * Measures.TotalWidth;
             }
@@ -2605,7 +2605,7 @@ namespace PivotDataTable
             }
             int cellTop = y;
             int cellWidth;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 cellWidth = item.Bounds.Height * Measures.TotalWidth;
             }
@@ -2622,7 +2622,7 @@ namespace PivotDataTable
 
             if (item.IsExpanded && item.SubItems.Count > 0)
             {
-                int firstIndex = item.SubItems.FindStartIndex(firstColIndex / LayoutMetrics.ColumnItemSpan);
+                int firstIndex = item.SubItems.FindInsertIndex(firstColIndex / LayoutMetrics.MeasureColumns);
                 y += RowHeight;
                 for (int i = firstIndex; i < item.SubItems.Count; i++)
                 {
@@ -2636,7 +2636,7 @@ namespace PivotDataTable
                 if (!isDone)
                 {
                     // Draw a rectangle and a caption as subtotal.
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         cellWidth = Measures.TotalWidth;
                     }
@@ -2652,14 +2652,14 @@ namespace PivotDataTable
                     g.DrawRectangle(Pens.Black, cellRect);
                     DrawCaption(g, cellRect, ResourceText.GetString("AggNodeCaption", item.Key));
 
-                    if (item.Bounds.Bottom * LayoutMetrics.ColumnItemSpan >= firstColIndex + columnCount)
+                    if (item.Bounds.Bottom * LayoutMetrics.MeasureColumns >= firstColIndex + columnCount)
                     {
                         isDone = true;
                         return;
                     }
                 }
             }
-            else if (item.Bounds.Bottom * LayoutMetrics.ColumnItemSpan >= firstColIndex + columnCount)
+            else if (item.Bounds.Bottom * LayoutMetrics.MeasureColumns >= firstColIndex + columnCount)
             {
                 isDone = true;
             }
@@ -2757,20 +2757,20 @@ namespace PivotDataTable
 			int firstColIndex, int columnCount)
 		{
             int y = printRect.Top;
-            for (int row = firstRowIndex; row < firstRowIndex + rowCount && row < LayoutMetrics.RowRange.Height; row++)
+            for (int row = firstRowIndex; row < firstRowIndex + rowCount && row < LayoutMetrics.DataSize.Height; row++)
             {
                 int x = printRect.Left;
-                for (int column = firstColIndex; column < firstColIndex + columnCount && column < LayoutMetrics.ColumnRange.Height; column++)
+                for (int column = firstColIndex; column < firstColIndex + columnCount && column < LayoutMetrics.DataSize.Width; column++)
                 {
                     int measureIndex = 0;
                     int rowIndex = row;
                     int colIndex = column;
-                    if (LayoutMetrics.MeasuresOnRows)
+                    if (LayoutMetrics.MeasuresInRows)
                     {
                         measureIndex = row % Measures.Count;
                         rowIndex = row / Measures.Count;
                     }
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         measureIndex = column % Measures.Count;
                         colIndex = column / Measures.Count;
@@ -2788,7 +2788,7 @@ namespace PivotDataTable
                         cell = CellIndex[new CubeItem[] { colKey, rowKey }];
                     }
 
-                    int cellWidth = LayoutMetrics.MeasuresOnColumns ? Measures[measureIndex].CaptionWidth : DataCellWidth;
+                    int cellWidth = LayoutMetrics.MeasuresInColumns ? Measures[measureIndex].CaptionWidth : DataCellWidth;
                     Rectangle printCell = new Rectangle(x, y, cellWidth, RowHeight);
                     g.DrawRectangle(Pens.Black, printCell);
 
@@ -2804,11 +2804,11 @@ namespace PivotDataTable
             }
 		}
 
-        private void ExportRowItem(CubeItem item, ExportGrid exportGrid)
+        private void ExportRowItem(CubeItem item, HtmlTable exportGrid)
         {
-            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.RowItemSpan,
-                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.RowItemSpan);
-            ExportCell exportRow = exportGrid.GetRow(itemRect.Top + LayoutMetrics.ColumnHeaderRows);
+            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.MeasureRows,
+                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.MeasureRows);
+            HtmlRow exportRow = exportGrid.GetRow(itemRect.Top + LayoutMetrics.ColumnLevels);
             exportRow.AddCell(item.Key.ToString(), itemRect.Height, itemRect.Width);
 
             if (item.IsExpanded && item.SubItems.Count > 0)
@@ -2819,16 +2819,16 @@ namespace PivotDataTable
                 }
 
                 int colSpan = RowFields.Count - itemRect.Right;
-                exportRow = exportGrid.GetRow(itemRect.Bottom - LayoutMetrics.RowItemSpan + LayoutMetrics.ColumnHeaderRows);
-                exportRow.AddCell(ResourceText.GetString("AggNodeCaption", item.Key), LayoutMetrics.RowItemSpan, colSpan);
+                exportRow = exportGrid.GetRow(itemRect.Bottom - LayoutMetrics.MeasureRows + LayoutMetrics.ColumnLevels);
+                exportRow.AddCell(ResourceText.GetString("AggNodeCaption", item.Key), LayoutMetrics.MeasureRows, colSpan);
             }
         }
 
-        private void ExportColumnItem(CubeItem item, ExportGrid exportGrid)
+        private void ExportColumnItem(CubeItem item, HtmlTable exportGrid)
         {
-            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.ColumnItemSpan,
-                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.ColumnItemSpan);
-            ExportCell exportRow = exportGrid.GetRow(itemRect.Left);
+            Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.MeasureColumns,
+                item.Bounds.Width, item.Bounds.Height * LayoutMetrics.MeasureColumns);
+            HtmlRow exportRow = exportGrid.GetRow(itemRect.Left);
             exportRow.AddCell(item.Key.ToString(), itemRect.Width, itemRect.Height);
 
             if (item.IsExpanded && item.SubItems.Count > 0)
@@ -2840,20 +2840,20 @@ namespace PivotDataTable
 
                 int rowSpan = ColumnFields.Count - itemRect.Right;
                 exportRow = exportGrid.GetRow(itemRect.Right);
-                exportRow.AddCell(ResourceText.GetString("AggNodeCaption", item.Key), rowSpan, LayoutMetrics.ColumnItemSpan);
+                exportRow.AddCell(ResourceText.GetString("AggNodeCaption", item.Key), rowSpan, LayoutMetrics.MeasureColumns);
             }
         }
 
-        private void ExportCells(ExportGrid exportGrid)
+        private void ExportCells(HtmlTable exportGrid)
         {
             int columnCount;
             int rowCount;
-            if (LayoutMetrics.MeasuresOnColumns)
+            if (LayoutMetrics.MeasuresInColumns)
             {
                 columnCount = ColumnItems.Count * Measures.Count;
                 rowCount = RowItems.Count;
             }
-            else if (LayoutMetrics.MeasuresOnRows)
+            else if (LayoutMetrics.MeasuresInRows)
             {
                 columnCount = ColumnItems.Count;
                 rowCount = RowItems.Count * Measures.Count;
@@ -2866,18 +2866,18 @@ namespace PivotDataTable
 
             for (int row = 0; row < rowCount; row++)
             {
-                ExportCell exportRow = exportGrid.GetRow(row + LayoutMetrics.ColumnHeaderRows);
+                HtmlRow exportRow = exportGrid.GetRow(row + LayoutMetrics.ColumnLevels);
                 for (int column = 0; column < columnCount; column++)
                 {
                     int measureIndex = 0;
                     int rowIndex = row;
                     int colIndex = column;
-                    if (LayoutMetrics.MeasuresOnRows)
+                    if (LayoutMetrics.MeasuresInRows)
                     {
                         measureIndex = row % Measures.Count;
                         rowIndex = row / Measures.Count;
                     }
-                    else if (LayoutMetrics.MeasuresOnColumns)
+                    else if (LayoutMetrics.MeasuresInColumns)
                     {
                         measureIndex = column % Measures.Count;
                         colIndex = column / Measures.Count;
@@ -2961,26 +2961,26 @@ namespace PivotDataTable
                         buffer.Append("</p>");
                     }
 
-                    int rowNumber = LayoutMetrics.ColumnHeaderRows;
-                    if (LayoutMetrics.RowHeaderColumns > 0)
+                    int rowNumber = LayoutMetrics.ColumnLevels;
+                    if (LayoutMetrics.RowLevels > 0)
                     {
-                        rowNumber += RowItems.Count * LayoutMetrics.RowItemSpan;
+                        rowNumber += RowItems.Count * LayoutMetrics.MeasureRows;
                     }
                     else if (Measures.Count > 0)
                     {
                         rowNumber++;
                     }
 
-                    ExportGrid exportGrid = new ExportGrid(rowNumber);
-                    ExportCell exportRow;
+                    HtmlTable exportGrid = new HtmlTable(rowNumber);
+                    HtmlRow exportRow;
 
-                    if (LayoutMetrics.RowHeaderColumns >= 1 && LayoutMetrics.ColumnHeaderRows >= 1)
+                    if (LayoutMetrics.RowLevels >= 1 && LayoutMetrics.ColumnLevels >= 1)
                     {
                         exportRow = exportGrid.GetRow(0);
-                        exportRow.AddCell("&nbsp;", LayoutMetrics.ColumnHeaderRows, LayoutMetrics.RowHeaderColumns);
+                        exportRow.AddCell("&nbsp;", LayoutMetrics.ColumnLevels, LayoutMetrics.RowLevels);
                     }
 
-                    if (LayoutMetrics.ColumnHeaderRows > 0)
+                    if (LayoutMetrics.ColumnLevels > 0)
                     {
                         if (ColumnFields.Count > 0)
                         {
@@ -2990,10 +2990,10 @@ namespace PivotDataTable
                             }
 
                             exportRow = exportGrid.GetRow(0);
-                            exportRow.AddCell(ResourceText.GetString("All"), ColumnFields.Count, LayoutMetrics.ColumnItemSpan);
+                            exportRow.AddCell(ResourceText.GetString("All"), ColumnFields.Count, LayoutMetrics.MeasureColumns);
                         }
 
-                        if (LayoutMetrics.MeasuresOnColumns)
+                        if (LayoutMetrics.MeasuresInColumns)
                         {
                             exportRow = exportGrid.GetRow(ColumnFields.Count);
                             for (int i = 0; i < ColumnItems.Count; i++)
@@ -3006,7 +3006,7 @@ namespace PivotDataTable
                         }
                     }
 
-                    if (LayoutMetrics.RowHeaderColumns > 0)
+                    if (LayoutMetrics.RowLevels > 0)
                     {
                         if (RowFields.Count > 0)
                         {
@@ -3015,15 +3015,15 @@ namespace PivotDataTable
                                 ExportRowItem(RowRootNode.SubItems[i], exportGrid);
                             }
 
-                            exportRow = exportGrid.GetRow(exportGrid.RowCount - LayoutMetrics.RowItemSpan);
-                            exportRow.AddCell(ResourceText.GetString("All"), LayoutMetrics.RowItemSpan, RowFields.Count);
+                            exportRow = exportGrid.GetRow(exportGrid.RowCount - LayoutMetrics.MeasureRows);
+                            exportRow.AddCell(ResourceText.GetString("All"), LayoutMetrics.MeasureRows, RowFields.Count);
                         }
 
-                        if (LayoutMetrics.MeasuresOnRows)
+                        if (LayoutMetrics.MeasuresInRows)
                         {
-                            for (int i = 0; i < RowItems.Count * LayoutMetrics.RowItemSpan; i++)
+                            for (int i = 0; i < RowItems.Count * LayoutMetrics.MeasureRows; i++)
                             {
-                                exportRow = exportGrid.GetRow(i + LayoutMetrics.ColumnHeaderRows);
+                                exportRow = exportGrid.GetRow(i + LayoutMetrics.ColumnLevels);
                                 int measureIndex = i % Measures.Count;
                                 exportRow.AddCell(Measures[measureIndex].Caption);
                             }
@@ -3035,7 +3035,7 @@ namespace PivotDataTable
                         ExportCells(exportGrid);
                     }
 
-                    exportGrid.Render(buffer);
+                    exportGrid.AppendHtml(buffer);
 
                     buffer.Append("</body></html>");
                     try
@@ -3073,17 +3073,17 @@ namespace PivotDataTable
                     {
                         using (ExportProgressDlg progressDlg = new ExportProgressDlg())
                         {
-                            ExcelExporter exporter = progressDlg.Exporter = new ExcelExporter(this);
+                            ExcelExporter exporter = progressDlg.exporter = new ExcelExporter(this);
                             try
                             {
                                 if (progressDlg.ShowDialog(this) == DialogResult.OK)
                                 {
-                                    progressDlg.Exporter.SaveWorkbook(saveFileDialog.FileName);
+                                    progressDlg.exporter.SaveWorkbook(saveFileDialog.FileName);
                                     PaintHelper.ShowInformation(this, ResourceText.GetErrorMessage("ExportSucceed", saveFileDialog.FileName));
                                 }
-                                else if (progressDlg.Error != null)
+                                else if (progressDlg.ExportError != null)
                                 {
-                                    PaintHelper.ShowError(this, progressDlg.Error.Message);
+                                    PaintHelper.ShowError(this, progressDlg.ExportError.Message);
                                 }
                             }
                             finally
@@ -3163,6 +3163,49 @@ namespace PivotDataTable
             private int m_columnsPerPage;
             private PrintOrder m_printOrder;
             private int m_pageNumber;
+
+            /// <summary>
+            /// Lays the page out within marginBounds as on screen: a header row, the column
+            /// fields row, the column headers and, below them, the row headers beside the data
+            /// cells. The printable area is the width right of the row headers, which the data
+            /// columns share.
+            /// </summary>
+            public PrintPager(CubeView owner, Rectangle marginBounds)
+            {
+                m_owner = owner;
+                int rowHeight = owner.RowHeight;
+                int rowsWidth = Math.Min(owner.Regions.BottomLeftArea.Width, marginBounds.Width);
+                int columnsHeight = Math.Max(1, owner.LayoutMetrics.ColumnLevels) * rowHeight;
+                int left = marginBounds.Left + rowsWidth;
+                int top = marginBounds.Top + 2 * rowHeight;
+                int dataTop = top + columnsHeight;
+
+                m_headerRect = new Rectangle(marginBounds.Left, marginBounds.Top, marginBounds.Width, rowHeight);
+                m_printableArea = Rectangle.FromLTRB(left, marginBounds.Top, marginBounds.Right, marginBounds.Bottom);
+                m_reservedRect = Rectangle.FromLTRB(marginBounds.Left, marginBounds.Top + rowHeight, left, dataTop - rowHeight);
+                m_rowFieldsRect = new Rectangle(marginBounds.Left, dataTop - rowHeight, rowsWidth, rowHeight);
+                m_columnFieldsRect = Rectangle.FromLTRB(left, marginBounds.Top + rowHeight, marginBounds.Right, top);
+                m_columnsRect = Rectangle.FromLTRB(left, top, marginBounds.Right, dataTop);
+                m_rowsRect = Rectangle.FromLTRB(marginBounds.Left, dataTop, left, marginBounds.Bottom);
+                m_dataRect = Rectangle.FromLTRB(left, dataTop, marginBounds.Right, marginBounds.Bottom);
+
+                m_rowsPerPage = Math.Max(1, m_dataRect.Height / rowHeight);
+                if (owner.LayoutMetrics.MeasuresInColumns)
+                {
+                    m_columnsPerPage = -1;
+                    CreateDistList();
+                }
+                else
+                {
+                    m_columnsPerPage = Math.Max(1, m_dataRect.Width / owner.DataCellWidth);
+                }
+
+                m_firstRowIndex = 0;
+                m_firstColumnIndex = 0;
+                m_distIndex = 0;
+                m_pageNumber = 1;
+                m_printOrder = PrintOrder.HorizontalFirst;
+            }
 
             private void CreateDistList()
             {
@@ -3349,13 +3392,13 @@ namespace PivotDataTable
                         m_firstColumnIndex += m_columnsPerPage;
                     }
 
-                    if (m_firstColumnIndex >= Owner.ColumnItems.Count * Owner.LayoutMetrics.ColumnItemSpan)
+                    if (m_firstColumnIndex >= Owner.ColumnItems.Count * Owner.LayoutMetrics.MeasureColumns)
                     {
                         m_firstColumnIndex = 0;
                         m_distIndex = 0;
                         m_firstRowIndex += m_rowsPerPage;
 
-                        if (m_firstRowIndex >= Owner.RowItems.Count * Owner.LayoutMetrics.RowItemSpan)
+                        if (m_firstRowIndex >= Owner.RowItems.Count * Owner.LayoutMetrics.MeasureRows)
                         {
                             return false;
                         }
@@ -3364,7 +3407,7 @@ namespace PivotDataTable
                 else
                 {
                     m_firstRowIndex += m_rowsPerPage;
-                    if (m_firstRowIndex >= Owner.RowItems.Count * Owner.LayoutMetrics.RowItemSpan)
+                    if (m_firstRowIndex >= Owner.RowItems.Count * Owner.LayoutMetrics.MeasureRows)
                     {
                         m_firstRowIndex = 0;
                         m_distIndex = 0;
@@ -3378,7 +3421,7 @@ namespace PivotDataTable
                             m_firstColumnIndex += m_columnsPerPage;
                         }
 
-                        if (m_firstColumnIndex >= Owner.ColumnItems.Count * Owner.LayoutMetrics.ColumnItemSpan)
+                        if (m_firstColumnIndex >= Owner.ColumnItems.Count * Owner.LayoutMetrics.MeasureColumns)
                         {
                             return false;
                         }
@@ -3431,7 +3474,7 @@ namespace PivotDataTable
                 get { return m_tableControl.Measures; }
             }
 
-            private CubeLayoutMetrics LayoutMetrics
+            private LayoutMetrics LayoutMetrics
             {
                 get { return m_tableControl.LayoutMetrics; }
             }
@@ -3481,8 +3524,8 @@ namespace PivotDataTable
 
             private void ExportRowItem(CubeItem item, object sheet, int x, int y)
             {
-                Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.RowItemSpan,
-                    item.Bounds.Width, item.Bounds.Height * LayoutMetrics.RowItemSpan);
+                Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.MeasureRows,
+                    item.Bounds.Width, item.Bounds.Height * LayoutMetrics.MeasureRows);
 
                 ExcelRange cell = new ExcelRange(sheet, x + itemRect.Left, y + itemRect.Top, itemRect.Width, itemRect.Height);
                 try
@@ -3508,8 +3551,8 @@ namespace PivotDataTable
                             return;
                     }
 
-                    Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - LayoutMetrics.RowItemSpan,
-                        RowFields.Count - itemRect.Right, LayoutMetrics.RowItemSpan);
+                    Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - LayoutMetrics.MeasureRows,
+                        RowFields.Count - itemRect.Right, LayoutMetrics.MeasureRows);
                     ExcelRange totalCell = new ExcelRange(sheet, x + totalRect.Left, y + totalRect.Top, totalRect.Width, totalRect.Height);
                     try
                     {
@@ -3527,8 +3570,8 @@ namespace PivotDataTable
         
             private void ExportColumnItem(CubeItem item, object sheet, int x, int y)
             {
-                Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.ColumnItemSpan,
-                    item.Bounds.Width, item.Bounds.Height * LayoutMetrics.ColumnItemSpan);
+                Rectangle itemRect = new Rectangle(item.Bounds.Left, item.Bounds.Top * LayoutMetrics.MeasureColumns,
+                    item.Bounds.Width, item.Bounds.Height * LayoutMetrics.MeasureColumns);
 
                 ExcelRange cell = new ExcelRange(sheet, x + itemRect.Top, y + itemRect.Left, itemRect.Height, itemRect.Width);
                 try
@@ -3554,8 +3597,8 @@ namespace PivotDataTable
                             return;
                     }
 
-                    Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - LayoutMetrics.ColumnItemSpan,
-                        ColumnFields.Count - itemRect.Right, LayoutMetrics.ColumnItemSpan);
+                    Rectangle totalRect = new Rectangle(itemRect.Right, itemRect.Bottom - LayoutMetrics.MeasureColumns,
+                        ColumnFields.Count - itemRect.Right, LayoutMetrics.MeasureColumns);
                     ExcelRange totalCell = new ExcelRange(sheet, x + totalRect.Top, y + totalRect.Left, totalRect.Height, totalRect.Width);
                     try
                     {
@@ -3575,12 +3618,12 @@ namespace PivotDataTable
             {
                 int columnCount;
                 int rowCount;
-                if (LayoutMetrics.MeasuresOnColumns)
+                if (LayoutMetrics.MeasuresInColumns)
                 {
                     columnCount = ColKeys.Count * Measures.Count;
                     rowCount = RowKeys.Count;
                 }
-                else if (LayoutMetrics.MeasuresOnRows)
+                else if (LayoutMetrics.MeasuresInRows)
                 {
                     columnCount = ColKeys.Count;
                     rowCount = RowKeys.Count * Measures.Count;
@@ -3598,12 +3641,12 @@ namespace PivotDataTable
                         int measureIndex = 0;
                         int rowIndex = row;
                         int colIndex = col;
-                        if (LayoutMetrics.MeasuresOnRows)
+                        if (LayoutMetrics.MeasuresInRows)
                         {
                             measureIndex = row % Measures.Count;
                             rowIndex = row / Measures.Count;
                         }
-                        else if (LayoutMetrics.MeasuresOnColumns)
+                        else if (LayoutMetrics.MeasuresInColumns)
                         {
                             measureIndex = col % Measures.Count;
                             colIndex = col / Measures.Count;
@@ -3762,8 +3805,8 @@ namespace PivotDataTable
 
                 // Row headers.
                 x = 0;
-                y = 3 + LayoutMetrics.ColumnHeaderRows;
-                if (LayoutMetrics.RowHeaderColumns > 0)
+                y = 3 + LayoutMetrics.ColumnLevels;
+                if (LayoutMetrics.RowLevels > 0)
                 {
                     if (RowFields.Count > 0)
                     {
@@ -3775,8 +3818,8 @@ namespace PivotDataTable
                         }
 
                         ExcelRange cell = new ExcelRange(m_ExcelCells, x,
-                            y + RowKeys.Count * LayoutMetrics.RowItemSpan - LayoutMetrics.RowItemSpan,
-                            RowFields.Count, LayoutMetrics.RowItemSpan);
+                            y + RowKeys.Count * LayoutMetrics.MeasureRows - LayoutMetrics.MeasureRows,
+                            RowFields.Count, LayoutMetrics.MeasureRows);
                         try
                         {
                             cell.NumberFormat = "@";
@@ -3792,10 +3835,10 @@ namespace PivotDataTable
                             return;
                     }
 
-                    if (LayoutMetrics.MeasuresOnRows)
+                    if (LayoutMetrics.MeasuresInRows)
                     {
                         // Print measure names.
-                        for (int i = 0; i < RowKeys.Count * LayoutMetrics.RowItemSpan; i++)
+                        for (int i = 0; i < RowKeys.Count * LayoutMetrics.MeasureRows; i++)
                         {
                             int measureIndex = i % Measures.Count;
                             ExcelRange cell1 = new ExcelRange(m_ExcelCells, x + RowFields.Count, y + i, 1, 1);
@@ -3816,9 +3859,9 @@ namespace PivotDataTable
                 }
 
                 // Column headers.
-                x = LayoutMetrics.RowHeaderColumns;
+                x = LayoutMetrics.RowLevels;
                 y = 3;
-                if (LayoutMetrics.ColumnHeaderRows > 0)
+                if (LayoutMetrics.ColumnLevels > 0)
                 {
                     if (ColumnFields.Count > 0)
                     {
@@ -3830,8 +3873,8 @@ namespace PivotDataTable
                         }
 
                         ExcelRange cell = new ExcelRange(m_ExcelCells,
-                            x + ColKeys.Count * LayoutMetrics.ColumnItemSpan - LayoutMetrics.ColumnItemSpan, y,
-                            LayoutMetrics.ColumnItemSpan, ColumnFields.Count);
+                            x + ColKeys.Count * LayoutMetrics.MeasureColumns - LayoutMetrics.MeasureColumns, y,
+                            LayoutMetrics.MeasureColumns, ColumnFields.Count);
                         try
                         {
                             cell.NumberFormat = "@";
@@ -3847,10 +3890,10 @@ namespace PivotDataTable
                             return;
                     }
 
-                    if (LayoutMetrics.MeasuresOnColumns)
+                    if (LayoutMetrics.MeasuresInColumns)
                     {
                         // Print measure names.
-                        for (int i = 0; i < ColKeys.Count * LayoutMetrics.ColumnItemSpan; i++)
+                        for (int i = 0; i < ColKeys.Count * LayoutMetrics.MeasureColumns; i++)
                         {
                             int measureIndex = i % Measures.Count;
                             ExcelRange cell1 = new ExcelRange(m_ExcelCells, x + i, y + ColumnFields.Count, 1, 1);
@@ -3870,8 +3913,8 @@ namespace PivotDataTable
                     }
                 }
 
-                x = LayoutMetrics.RowHeaderColumns;
-                y = 3 + LayoutMetrics.ColumnHeaderRows;
+                x = LayoutMetrics.RowLevels;
+                y = 3 + LayoutMetrics.ColumnLevels;
                 if (Measures.Count > 0)
                 {
                     AssignAggregateData(m_ExcelCells, x, y);

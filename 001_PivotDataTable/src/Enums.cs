@@ -37,12 +37,13 @@ namespace PivotDataTable
 	#endregion
 	#region public enum FieldOrientation
 	/// <summary>
-	/// Values start at 1, so 0 is not a defined orientation.
+	/// None (0) is the orientation of measures dragged outside every area.
 	/// </summary>
 	public enum FieldOrientation
 	{
+		None=0,
 		/// <summary>
-		/// GetEnumIndex returns 0 for Page, one less than its numeric value.
+		/// GetEnumIndex returns 1 for Page, the same as its numeric value.
 		/// </summary>
 		Page=1,
 		Row=2,

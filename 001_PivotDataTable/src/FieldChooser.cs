@@ -415,7 +415,7 @@ namespace PivotDataTable
 					}
 					// The table is recalculated only when at least one tick differs from its state
 					// at load.
-					TargetField.Dimension.PivotTable.CalcAll();
+					TargetField.Cube.RefreshCubeFiltered();
 				}
 			}
 		}

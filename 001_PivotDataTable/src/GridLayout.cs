@@ -38,8 +38,8 @@ namespace PivotDataTable {
             // With column fields present, one row is added for the field headers above the column
             // item rows; e.g. ads = 2 and RowHeight = 20 gives (1 + 2) * 20 = 60.
             int columnFieldsHeight; {
-                if (Cube.LayoutMetrics.ads > 0)
-                    columnFieldsHeight = (1 + Cube.LayoutMetrics.ads) * Cube.RowHeight;
+                if (Cube.LayoutMetrics.ColumnLevels > 0)
+                    columnFieldsHeight = (1 + Cube.LayoutMetrics.ColumnLevels) * Cube.RowHeight;
                 else
                     columnFieldsHeight = Cube.RowHeight;
             }
@@ -49,7 +49,7 @@ namespace PivotDataTable {
             // still keeps a width: one row height if there are no measures, else the measures'
             // current width.
             int rowFieldsWidth = 0; {
-                if (Cube.LayoutMetrics.adr > 0) {
+                if (Cube.LayoutMetrics.RowLevels > 0) {
                     for (int i = 0; i < Cube.RowFields.Count; i++) {
                         rowFieldsWidth += Cube.RowFields[i].Width;
                     }
@@ -119,7 +119,7 @@ namespace PivotDataTable {
             PageArea = new Rectangle(mainRect.Left, mainRect.Top, mainRect.Width, pageFieldsHeight);
             // Page fields are laid out left to right at their minimum width; with exactly one
             // measure its header follows them on the same row.
-            if (Cube.LayoutMetrics.adt > 0) {
+            if (Cube.LayoutMetrics.PageLevels > 0) {
                 int left2;
                 Rectangle displayRect;
                 displayRect = this.PageArea;
@@ -131,7 +131,7 @@ namespace PivotDataTable {
                     left2 += field.MinWidth;
                 }
                 if (Cube.Measures.Count == 1) {
-                    Cube.Measures.Bounds = new Rectangle(left2, top2, Cube.Measures[0].aey, pageFieldsHeight);
+                    Cube.Measures.Bounds = new Rectangle(left2, top2, Cube.Measures[0].TotalWidth, pageFieldsHeight);
                 }
             }
 
@@ -143,7 +143,7 @@ namespace PivotDataTable {
             // Column field headers run left to right in the first row of the column area at their
             // minimum width; several measures laid out as columns get a header after them at the
             // default width.
-            if (Cube.LayoutMetrics.ads > 0) {
+            if (Cube.LayoutMetrics.ColumnLevels > 0) {
                 int left2;
                 Rectangle displayRect;
                 displayRect = this.ColumnFieldArea;
@@ -167,7 +167,7 @@ namespace PivotDataTable {
                 rc2.Top);
             // Row field headers use each field's Width, the same values summed into
             // rowFieldsWidth, so they end exactly at the row divider.
-            if (Cube.LayoutMetrics.adr > 0) {
+            if (Cube.LayoutMetrics.RowLevels > 0) {
                 int left2;
                 Rectangle displayRect;
                 displayRect = this.RowFieldArea;

@@ -189,6 +189,23 @@ namespace PivotDataTable
 			pd();
 			pf();
 		}
+
+		/// <summary>
+		///		Header size in levels: row levels wide, column levels high
+		/// </summary>
+		private void pd()
+		{
+			headerSize = new Size(rowLevels, columnLevels);
+		}
+
+		/// <summary>
+		///		Data size in cells: one column per column item and measure column, one row per
+		///		row item and measure row
+		/// </summary>
+		private void pf()
+		{
+			dataSize = new Size(Cube.ColumnItems.Count * measureColumns, Cube.RowItems.Count * measureRows);
+		}
 		#endregion
 
 		#region Fields

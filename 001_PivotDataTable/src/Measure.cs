@@ -113,7 +113,7 @@ namespace PivotDataTable
 					// The cell index is refreshed by position, so the measure must already be in
 					// its collection; IndexOf returns -1 otherwise.
 					int i = this.Collection.IndexOf(this);
-					this.Cube.CellIndex.RefreshCellMeasure(i, this);
+					this.Cube.CellIndex.UpdateMeasure(i, this);
 				}
 			}
 		}

@@ -139,7 +139,7 @@ namespace PivotDataTable
 
 			// Clearing the cell index keeps it in step with the now empty list, and the total
 			// width becomes zero.
-			Cube.CellIndex.Clear();
+			Cube.CellIndex.ResetMeasureValues();
 			this.RecalculateTotalWidth();
 			base.OnClearComplete ();
 		}
@@ -153,7 +153,7 @@ namespace PivotDataTable
 			
 			// The cell index is kept in the same order as the list, so measures are matched by
 			// position.
-			Cube.CellIndex.InsertCellMeasure(index, (Measure)value);
+			Cube.CellIndex.AddMeasure(index, (Measure)value);
 			this.RecalculateTotalWidth();
 			base.OnInsertComplete (index, value);
 		}
@@ -165,7 +165,7 @@ namespace PivotDataTable
 				CollectionChanged(this, new CollectionChangeEventArgs(CollectionChangeAction.Remove, value));
 			}
 
-			Cube.CellIndex.RemoveCellMeasure(index, (Measure)value);
+			Cube.CellIndex.RemoveMeasure(index, (Measure)value);
 			this.RecalculateTotalWidth();
 			base.OnRemoveComplete (index, value);
 		}
@@ -362,8 +362,19 @@ namespace PivotDataTable
 
 				// A new drag operation is assigned on every move that passes this test, not just
 				// once per press.
-				Cube.DragItem = new FieldDragOperation(Cube);
+				Cube.DragItem = new MeasureDragItem(Cube);
 			}
+		}
+
+		/// <summary>
+		/// Called when a mouse button is pressed over the measures
+		/// </summary>
+		/// <param name="e">Event args</param>
+		internal void OnMouseDown(MouseEventArgs e)
+		{
+			// The drag box round the press point is what OnMouseMove tests.
+			Size dragSize = SystemInformation.DragSize;
+			this.cursorBounds = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
 		}
 
 		/// <summary>

@@ -19,7 +19,7 @@ namespace PivotDataTable
             // Links the cube back to this control and gives the inner panel the same cube, so both
             // refer to one view.
             this.Cube.PivotControl = this;
-            this.MainPanel.aev.aao.aek = Cube;
+            this.MainPanel.Bottom.FieldList.Cube = Cube;
         }
 
 		protected override void Dispose( bool disposing ) {
@@ -73,7 +73,7 @@ namespace PivotDataTable
 
 		internal CubeView Cube {
 			get {
-				return m_mainPanel.aev.aap;
+				return m_mainPanel.Bottom.CubeView;
 			}
 		}
 
@@ -111,17 +111,17 @@ namespace PivotDataTable
 
         public bool ToolBarVisible {
 			get {
-				return this.MainPanel.ue.Visible;
+				return this.MainPanel.ToolBar.Visible;
 			}
 			set {
 				// The border on top is shown only while the toolbar is visible, so the grid keeps
 				// an edge beneath it.
-				if (this.MainPanel.ue.Visible != value) {
-					this.MainPanel.ue.Visible = value;
+				if (this.MainPanel.ToolBar.Visible != value) {
+					this.MainPanel.ToolBar.Visible = value;
 					if (value == true)
-						this.MainPanel.aev.BorderSides = Border3DSide.Top;
+						this.MainPanel.Bottom.BorderSides = Border3DSide.Top;
 					else
-						this.MainPanel.aev.BorderSides = 0;
+						this.MainPanel.Bottom.BorderSides = 0;
 				}
 			}
 		}

@@ -38,7 +38,7 @@ namespace PivotDataTable
 			rootField = new CubeField(this, null);
 			rootNode = new CubeItem(null, null);
 			rootNode.Field = rootField;
-			rootField.Members.td(rootNode);
+			rootField.Members.AddItem(rootNode);
 
 			fields = new CubeFieldCollection(this);
 			visibleNodes.Add(rootNode);

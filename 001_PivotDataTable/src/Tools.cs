@@ -210,7 +210,7 @@ namespace PivotDataTable
 			
 			fieldList.AutoScroll = true;
 			fieldList.BorderSides = Border3DSide.Left;
-			fieldList.CubeView = null;
+			fieldList.Cube = null;
 			fieldList.Dock = System.Windows.Forms.DockStyle.Right;
 			fieldList.DockPadding.Left = 2;
 			fieldList.Location = new System.Drawing.Point(384, 2);
@@ -456,11 +456,11 @@ namespace PivotDataTable
 	{
 		// Fields
 		private int direction = 0;
-		private Dimension dimension;
+		private PivotLayout dimension;
 		private DataColumn dataColumn;
 		private int dataColumnIndex = 0;
-		private SortList sorts = new SortList();
-		private MemberList members = new MemberList();
+		private KeyItemCollection sorts = new KeyItemCollection();
+		private FieldItemCollection members = new FieldItemCollection();
 
 		private bool ascending = true;
 		private int naturalWidth = 0;
@@ -474,7 +474,7 @@ namespace PivotDataTable
 		/// MinWidth and the starting Width. A null column skips measuring and leaves the width at
 		/// 0.
 		/// </summary>
-		internal CubeField(Dimension dimension, System.Data.DataColumn dataColumn)
+		internal CubeField(PivotLayout dimension, System.Data.DataColumn dataColumn)
 		{
 			cubeFieldMouseHandler = new CubeFieldMouseHandler(this);
 			this.dimension = dimension;
@@ -488,7 +488,7 @@ namespace PivotDataTable
 			}
 		}
 
-		internal Dimension Dimension
+		internal PivotLayout Dimension
 		{
 			set
 			{
@@ -529,7 +529,7 @@ namespace PivotDataTable
 			}
 		}
 
-		internal SortList Sorts
+		internal KeyItemCollection Sorts
 		{
 			get
 			{
@@ -537,7 +537,7 @@ namespace PivotDataTable
 			}
 		}
 
-		internal MemberList Members
+		internal FieldItemCollection Members
 		{
 			get
 			{
@@ -552,13 +552,13 @@ namespace PivotDataTable
 				if(ascending != value)
 				{
 					ascending = value;
-					CubeField prevField = Dimension.GetPrevious(this.Position-1);
+					CubeField prevField = Dimension.GetFieldAt(this.Position-1);
 					for(int i=0;i<prevField.Members.Count;i++)
 					{
 						prevField.Members[i].SubItems.Reverse();
 					}
 
-					Dimension.UpdateCaptionAndCells();
+					Dimension.RebuildLayout();
 					Cube.UpdateLayout();
 				}
 			}
@@ -666,6 +666,15 @@ namespace PivotDataTable
 
 
 
+		/// <summary>
+		/// A press records the drag box round the press point, which OnMouseMove tests.
+		/// </summary>
+		internal void OnMouseDown(MouseEventArgs e)
+		{
+			Size dragSize = SystemInformation.DragSize;
+			dragRect = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+		}
+
 		internal void OnMouseLeave(System.EventArgs e)
 		{
 			dragRect = Rectangle.Empty;
@@ -683,7 +692,7 @@ namespace PivotDataTable
 			if(((e.Button & MouseButtons.Left) == MouseButtons.Left) && (dragRect!=Rectangle.Empty) && (!dragRect.Contains(e.X,e.Y)))
 			{
 				Cursor.Current = PivotImages.MoveFieldCursor;
-				FieldDragItem moveField = new FieldDragItem(Cube,DataColumn, false);
+				ColumnDropOperation moveField = new ColumnDropOperation(Cube,DataColumn, false);
 				Cube.DragItem = moveField;
 			}
 			// Only row fields show a resize cursor, and only over the 2-pixel strip at the right
@@ -708,7 +717,7 @@ namespace PivotDataTable
 			{
 				Members[i].IsExpanded = true;
 			}
-			Dimension.UpdateCaptionAndCells();
+			Dimension.RebuildLayout();
 			Cube.UpdateLayout();
 		}
 
@@ -718,7 +727,7 @@ namespace PivotDataTable
 			{
 				Members[i].IsExpanded = false;
 			}
-			Dimension.UpdateCaptionAndCells();
+			Dimension.RebuildLayout();
 			Cube.UpdateLayout();
 		}
 	}
@@ -727,16 +736,16 @@ namespace PivotDataTable
 	public class CubeFieldCollection : CollectionBase
 	{	
 		#region Code
-		private Dimension dimension;
+		private PivotLayout dimension;
 		private System.ComponentModel.CollectionChangeEventHandler collectionChanged;
 		private bool autoRefresh = true; 
 		
-		internal CubeFieldCollection(Dimension dimension)
+		internal CubeFieldCollection(PivotLayout dimension)
 		{
 			this.dimension = dimension;
 		}	
 		
-		internal Dimension Dimension
+		internal PivotLayout Dimension
 		{
 			get
 			{

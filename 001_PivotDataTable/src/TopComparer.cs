@@ -18,3 +18,12 @@ namespace PivotDataTable {
         }
     }
 }
+
+namespace PivotDataTable {
+    /// <summary>
+    /// Marks a member whose name must be kept as it is.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.All)]
+    internal sealed class DoNotObfuscateAttribute : Attribute {
+    }
+}

@@ -261,8 +261,8 @@ namespace CubeViewDemo
 			this.pivotDataTableControl.PageFields.Add(fieldYear);
 			this.pivotDataTableControl.PageFields.Add(fieldMonth);
 
-			this.pivotDataTableControl.Measures.Add(fieldSaleDollars, PivotDataTable.AggregationType.Sum);
-			this.pivotDataTableControl.Measures.Add(fieldSaleUnits, PivotDataTable.AggregationType.Sum);
+			this.pivotDataTableControl.Measures.Add(fieldSaleDollars, PivotDataTable.AggregationType.Total);
+			this.pivotDataTableControl.Measures.Add(fieldSaleUnits, PivotDataTable.AggregationType.Total);
 
 			this.pivotDataTableControl.ResumeConfig();
 		}

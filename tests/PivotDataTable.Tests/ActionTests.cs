@@ -1,0 +1,77 @@
+using Xunit;
+
+namespace PivotDataTable.Tests
+{
+	public class ActionTests
+	{
+		[Fact]
+		public void ColumnDropMovesAddsAndRemovesFields()
+		{
+			PivotDataTableControl control = Sales.Control();
+			CubeView cube = control.Cube;
+
+			ColumnDropOperation move = new ColumnDropOperation(cube, cube.Table.Columns["product"], false);
+			move.TargetFields = cube.ColumnFields;
+			move.TargetIndex = 0;
+			move.Execute();
+			Assert.Equal("product", control.ColumnFields[0].DataColumn.ColumnName);
+			Assert.Equal(1, control.RowFields.Count);
+			Assert.Equal(30, Sales.Cell(control, "Drink", "Beer"));
+
+			ColumnDropOperation measure = new ColumnDropOperation(cube, cube.Table.Columns["year"], false);
+			measure.IsMeasure = true;
+			measure.Execute();
+			Assert.Equal(0, control.PageFields.Count);
+			Assert.Equal(AggregationType.Total, control.Measures[2].Aggregation);
+
+			ColumnDropOperation remove = new ColumnDropOperation(cube, cube.Table.Columns["country"], false);
+			remove.Execute();
+			Assert.Equal(-1, control.ColumnFields.IndexOfDataColumn(cube.Table.Columns["country"]));
+		}
+
+		[Fact]
+		public void MeasureDragMovesOrRemovesMeasures()
+		{
+			PivotDataTableControl control = Sales.Control();
+			MeasureDragItem drag = new MeasureDragItem(control.Cube);
+			drag.Orientation = FieldOrientation.Row;
+			Assert.True(drag.IsMoved);
+			drag.Execute();
+			Assert.True(control.Cube.LayoutMetrics.MeasuresInRows);
+
+			drag = new MeasureDragItem(control.Cube);
+			drag.Execute();
+			Assert.Equal(FieldOrientation.Row, control.Measures.Orientation);
+
+			drag.Orientation = FieldOrientation.None;
+			drag.Execute();
+			Assert.Equal(0, control.Measures.Count);
+		}
+
+		[Fact]
+		public void ResizesFollowThePointer()
+		{
+			PivotDataTableControl control = Sales.Control();
+			CubeView cube = control.Cube;
+			CubeField field = control.RowFields[0];
+			int width = field.Width;
+
+			RowResizeItem widen = new RowResizeItem(cube);
+			widen.Field = field;
+			widen.StartX = 100;
+			widen.CurrentX = 130;
+			widen.Execute();
+			Assert.Equal(width + 30, field.Width);
+			Assert.Equal(cube.Regions.RowFieldArea.Left + width + 30, field.Bounds.Right);
+
+			widen.CurrentX = -1000;
+			widen.Execute();
+			Assert.Equal(field.MinWidth, field.Width);
+
+			new ColumnResizeItem(cube, 200, -1, 120).Execute();
+			Assert.Equal(80, cube.DataCellWidth);
+			new ColumnResizeItem(cube, 200, 1, 110).Execute();
+			Assert.Equal(90, control.Measures[1].CaptionWidth);
+		}
+	}
+}
