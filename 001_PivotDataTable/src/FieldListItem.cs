@@ -111,6 +111,15 @@ namespace PivotDataTable {
 			base.OnMouseUp (e);
 		}
 	
+		/// <summary>
+		/// A press records the drag box round the press point, which OnMouseMove tests.
+		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e) {
+			Size dragSize = SystemInformation.DragSize;
+			dragBox = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+			base.OnMouseDown (e);
+		}
+	
 		protected override void OnMouseLeave(EventArgs e) {
 			dragBox = Rectangle.Empty;
 			isDragging = false;

@@ -372,9 +372,84 @@ namespace PivotDataTable
 		/// <param name="e">Event args</param>
 		internal void OnMouseDown(MouseEventArgs e)
 		{
+			if (DropButtonBounds.Contains(e.X, e.Y))
+			{
+				ShowSettings();
+				return;
+			}
+
 			// The drag box round the press point is what OnMouseMove tests.
 			Size dragSize = SystemInformation.DragSize;
 			this.cursorBounds = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+		}
+
+		/// <summary>
+		/// Shows the measure settings just under the header, one page per measure, modal to the
+		/// cube. OK applies each remaining page to its measure and removes the measures whose
+		/// pages were removed; Cancel changes nothing.
+		/// </summary>
+		private void ShowSettings()
+		{
+			using (PopupForm form = new PopupForm())
+			{
+				TabControl tabs = new TabControl();
+				tabs.Dock = DockStyle.Fill;
+				// Focus leaving a removed page must not pass through the tabs: Mono's TabControl
+				// still points at the removed page then.
+				tabs.TabStop = false;
+				foreach (Measure measure in this)
+				{
+					MeasureConfigCtrl config = new MeasureConfigCtrl();
+					config.Measure = measure;
+					config.Dock = DockStyle.Fill;
+					TabPage page = new TabPage(measure.Caption);
+					page.Controls.Add(config);
+					tabs.TabPages.Add(page);
+				}
+				Button ok = new Button();
+				ok.Text = ResourceText.GetString("OK");
+				ok.DialogResult = DialogResult.OK;
+				ok.Dock = DockStyle.Bottom;
+				Button cancel = new Button();
+				cancel.Text = ResourceText.GetString("Cancel");
+				cancel.DialogResult = DialogResult.Cancel;
+				cancel.Dock = DockStyle.Bottom;
+				form.Controls.AddRange(new Control[] { tabs, ok, cancel });
+				form.AcceptButton = ok;
+				form.CancelButton = cancel;
+				form.ClientSize = new Size(240, 200);
+				form.Location = Cube.PointToScreen(new Point(Bounds.Left, Bounds.Bottom));
+
+				// The pages are read while the form still stands: a page never shown has not
+				// loaded its lists, and its measure stays as it is.
+				form.FormClosing += delegate(object sender, FormClosingEventArgs e)
+				{
+					if (form.DialogResult != DialogResult.OK)
+					{
+						return;
+					}
+					ArrayList kept = new ArrayList();
+					foreach (TabPage page in tabs.TabPages)
+					{
+						MeasureConfigCtrl config = (MeasureConfigCtrl)page.Controls[0];
+						if (config.Created)
+						{
+							config.Measure.Aggregation = config.Aggregation;
+							config.Measure.NumberFormat = config.Format;
+							config.Measure.DecimalPlaces = config.DecimalPlaces;
+						}
+						kept.Add(config.Measure);
+					}
+					for (int i = this.Count - 1; i >= 0; i--)
+					{
+						if (!kept.Contains(this[i]))
+						{
+							this.RemoveAt(i);
+						}
+					}
+				};
+				form.ShowDialog(Cube);
+			}
 		}
 
 		/// <summary>

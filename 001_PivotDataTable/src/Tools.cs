@@ -447,7 +447,7 @@ namespace PivotDataTable
 		}
 		public void MouseUp(MouseEventArgs e)
 		{
-			hostCell.OnMouseMove(e);
+			hostCell.OnMouseUp(e);
 		}
 	}
 
@@ -667,10 +667,22 @@ namespace PivotDataTable
 
 
 		/// <summary>
-		/// A press records the drag box round the press point, which OnMouseMove tests.
+		/// A press on the drop button opens the field chooser just under the header, modal to
+		/// the cube. Any other press records the drag box round the press point, which
+		/// OnMouseMove tests.
 		/// </summary>
 		internal void OnMouseDown(MouseEventArgs e)
 		{
+			if(DropButtonBounds.Contains(e.X, e.Y))
+			{
+				using(FieldChooser chooser = new FieldChooser())
+				{
+					chooser.TargetField = this;
+					chooser.Location = Cube.PointToScreen(new Point(Bounds.Left, Bounds.Bottom));
+					chooser.ShowDialog(Cube);
+				}
+				return;
+			}
 			Size dragSize = SystemInformation.DragSize;
 			dragRect = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
 		}

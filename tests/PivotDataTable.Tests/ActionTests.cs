@@ -1,3 +1,5 @@
+using System.Drawing;
+using System.Windows.Forms;
 using Xunit;
 
 namespace PivotDataTable.Tests
@@ -72,6 +74,19 @@ namespace PivotDataTable.Tests
 			Assert.Equal(80, cube.DataCellWidth);
 			new ColumnResizeItem(cube, 200, 1, 110).Execute();
 			Assert.Equal(90, control.Measures[1].CaptionWidth);
+		}
+
+		[Fact]
+		public void ReleasedHeaderStartsNoDrag()
+		{
+			PivotDataTableControl control = Sales.Control();
+			CubeField category = control.RowFields[0];
+			Point inside = new Point(category.Bounds.Left + 3, category.Bounds.Top + 3);
+			category.MouseHandler.MouseDown(new MouseEventArgs(MouseButtons.Left, 1, inside.X, inside.Y, 0));
+			category.MouseHandler.MouseUp(new MouseEventArgs(MouseButtons.Left, 1, inside.X, inside.Y, 0));
+			category.MouseHandler.MouseMove(new MouseEventArgs(MouseButtons.Left, 0, inside.X + 40, inside.Y, 0));
+
+			Assert.Null(control.Cube.DragItem);
 		}
 	}
 }
