@@ -115,8 +115,7 @@ namespace PivotDataTable {
 		/// A press records the drag box round the press point, which OnMouseMove tests.
 		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e) {
-			Size dragSize = SystemInformation.DragSize;
-			dragBox = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+			dragBox = PaintHelper.GetDragBox(e.X, e.Y);
 			base.OnMouseDown (e);
 		}
 	

@@ -379,8 +379,7 @@ namespace PivotDataTable
 			}
 
 			// The drag box round the press point is what OnMouseMove tests.
-			Size dragSize = SystemInformation.DragSize;
-			this.cursorBounds = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+			this.cursorBounds = PaintHelper.GetDragBox(e.X, e.Y);
 		}
 
 		/// <summary>

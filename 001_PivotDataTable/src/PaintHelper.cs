@@ -616,6 +616,15 @@ namespace PivotDataTable
 			return rt.Height<=0 || rt.Width<=0;
 		}
 		/// <summary>
+		/// The box of the system drag size centred on a press point; a drag starts once the
+		/// pointer leaves it.
+		/// </summary>
+		public static Rectangle GetDragBox(int x, int y)
+		{
+			Size dragSize=SystemInformation.DragSize;
+			return new Rectangle(new Point(x-dragSize.Width/2, y-dragSize.Height/2), dragSize);
+		}
+		/// <summary>
 		/// Position eines Enum-Werts unter allen Werten seines Typs
 		/// </summary>
 		/// <param name="item">enum</param>

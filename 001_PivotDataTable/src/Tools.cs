@@ -683,8 +683,7 @@ namespace PivotDataTable
 				}
 				return;
 			}
-			Size dragSize = SystemInformation.DragSize;
-			dragRect = new Rectangle(new Point(e.X - dragSize.Width / 2, e.Y - dragSize.Height / 2), dragSize);
+			dragRect = PaintHelper.GetDragBox(e.X, e.Y);
 		}
 
 		internal void OnMouseLeave(System.EventArgs e)
