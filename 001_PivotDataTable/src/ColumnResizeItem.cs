@@ -3,7 +3,8 @@ namespace PivotDataTable {
 	
 	/// <summary>
 	/// Resizes a data column whose left edge is at left: the column of measure measureIndex, or
-	/// every data cell when measureIndex is -1. The new width is CurrentX - left.
+	/// every data cell when measureIndex is -1. The new width is CurrentX - left, but never less
+	/// than the 5-pixel divider strip it is grabbed by, so it can always be widened again.
 	/// </summary>
 	internal class ColumnResizeItem : ActionBase {
 		private CubeView cube = null;
@@ -25,11 +26,12 @@ namespace PivotDataTable {
 			}
 		}
 		internal override void Execute() {
+			int width = Math.Max(5, CurrentX - left);
 			if(measureIndex == -1) {
-				cube.DataCellWidth = CurrentX - left;
+				cube.DataCellWidth = width;
 			}
 			else {
-				cube.Measures[measureIndex].CaptionWidth = CurrentX - left;
+				cube.Measures[measureIndex].CaptionWidth = width;
 			}
 			cube.UpdateLayout();
 		}

@@ -11,8 +11,15 @@ namespace PivotDataTable {
 		public static object GetProperty(object target, string name, params object[] args) {
 			return target.GetType().InvokeMember(name, BindingFlags.GetProperty, null, target, args);
 		}
-		public static object SetProperty(object target, string name, params object[] args) {
-			return target.GetType().InvokeMember(name, BindingFlags.SetProperty, null, target, args);
+		/// <summary>
+		/// Assigns value; any further arguments are the property's own. A late-bound put takes
+		/// those first and the assigned value last.
+		/// </summary>
+		public static object SetProperty(object target, string name, object value, params object[] args) {
+			object[] all = new object[args.Length + 1];
+			args.CopyTo(all, 0);
+			all[args.Length] = value;
+			return target.GetType().InvokeMember(name, BindingFlags.SetProperty, null, target, all);
 		}
 		public static object InvokeMethod(object target, string name, params object[] args) {
 			return target.GetType().InvokeMember(name, BindingFlags.InvokeMethod, null, target, args);

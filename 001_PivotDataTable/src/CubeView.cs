@@ -1791,6 +1791,13 @@ namespace PivotDataTable
             }
             finally
             {
+                // A press that opened a modal popup has lost the capture once the popup closes.
+                // Windows then sends MouseLeave, which drops the handler; Mono sends none, so
+                // drop it here, and the next press goes where it lands.
+                if (!Capture)
+                {
+                    m_mouseHandler = null;
+                }
                 base.OnMouseDown(e);
             }
         }
@@ -2339,6 +2346,9 @@ namespace PivotDataTable
 				return;
 			}
 			
+			// Mono's preview dialog leaves its own controller on the document, through which a
+			// later Print sends nothing to the printer; the one it had is put back.
+			PrintController controller = m_printDocument.PrintController;
 			try
 			{
 				m_printPreview.ShowDialog();
@@ -2349,6 +2359,7 @@ namespace PivotDataTable
 			} 
 			finally
 			{
+				m_printDocument.PrintController = controller;
 				// Release page info.
 				m_lastPage = null;
 			}

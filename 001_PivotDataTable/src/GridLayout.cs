@@ -36,7 +36,7 @@ namespace PivotDataTable {
                 pageFieldsHeight = 0;
 
             // With column fields present, one row is added for the field headers above the column
-            // item rows; e.g. ads = 2 and RowHeight = 20 gives (1 + 2) * 20 = 60.
+            // item rows; e.g. ColumnLevels = 2 and RowHeight = 20 gives (1 + 2) * 20 = 60.
             int columnFieldsHeight; {
                 if (Cube.LayoutMetrics.ColumnLevels > 0)
                     columnFieldsHeight = (1 + Cube.LayoutMetrics.ColumnLevels) * Cube.RowHeight;

@@ -549,7 +549,9 @@ namespace PivotDataTable
 		{
 			set
 			{
-				if(ascending != value)
+				// A page field's values are never laid out in the grid, so it has no sort to
+				// change.
+				if(ascending != value && Cube.PageFields.IndexOf(this) < 0)
 				{
 					ascending = value;
 					CubeField prevField = Dimension.GetFieldAt(this.Position-1);

@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -74,6 +76,33 @@ namespace PivotDataTable.Tests
 			Assert.Equal(80, cube.DataCellWidth);
 			new ColumnResizeItem(cube, 200, 1, 110).Execute();
 			Assert.Equal(90, control.Measures[1].CaptionWidth);
+		}
+
+		[Fact]
+		public void ColumnDraggedPastItsLeftEdgeKeepsTheDividerStrip()
+		{
+			using (Form window = new Form())
+			{
+				PivotDataTableControl control = Sales.Shown(window);
+				CubeView cube = control.Cube;
+				int left = cube.Regions.BottomRightArea.Left;
+				int y = cube.Regions.BottomRightArea.Top + 5;
+				Action<int, int> drag = delegate(int from, int to)
+				{
+					int[] xs = { from, to, to };
+					string[] events = { "OnMouseDown", "OnMouseMove", "OnMouseUp" };
+					for (int i = 0; i < events.Length; i++)
+					{
+						typeof(Control).GetMethod(events[i], BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cube,
+							new object[] { new MouseEventArgs(MouseButtons.Left, 1, xs[i], y, 0) });
+					}
+				};
+
+				drag(left + control.Measures[0].CaptionWidth, left - 30);
+				Assert.Equal(5, control.Measures[0].CaptionWidth);
+				drag(left + 5, left + 60);
+				Assert.Equal(60, control.Measures[0].CaptionWidth);
+			}
 		}
 
 		[Fact]

@@ -17,7 +17,7 @@ namespace PivotDataTable.Tests
 			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 		}
 
-		private static void Press(IMouseHandler handler, Rectangle button, Action<Form> whenShown)
+		private static void Press(Action<MouseEventArgs> mouseDown, Rectangle button, Action<Form> whenShown)
 		{
 			Timer timer = new Timer();
 			timer.Interval = 50;
@@ -35,18 +35,15 @@ namespace PivotDataTable.Tests
 			};
 			timer.Start();
 			Point center = new Point(button.Left + button.Width / 2, button.Top + button.Height / 2);
-			handler.MouseDown(new MouseEventArgs(MouseButtons.Left, 1, center.X, center.Y, 0));
+			mouseDown(new MouseEventArgs(MouseButtons.Left, 1, center.X, center.Y, 0));
 			timer.Dispose();
 		}
 
-		private static PivotDataTableControl Shown(Form form)
+		private static void ClickDescending(Form chooser)
 		{
-			PivotDataTableControl control = Sales.Control();
-			control.Dock = DockStyle.Fill;
-			form.ClientSize = new Size(900, 500);
-			form.Controls.Add(control);
-			form.Show();
-			return control;
+			ToolBarButton descending = Get<ToolBarButton>(chooser, "toolBarButtonDescending");
+			chooser.GetType().GetMethod("toolBarOperations_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(chooser, new object[] { chooser, new ToolBarButtonClickEventArgs(descending) });
 		}
 
 		[Fact]
@@ -54,9 +51,9 @@ namespace PivotDataTable.Tests
 		{
 			using (Form window = new Form())
 			{
-				PivotDataTableControl control = Shown(window);
+				PivotDataTableControl control = Sales.Shown(window);
 				CubeField product = control.RowFields[1];
-				Press(product.MouseHandler, product.DropButtonBounds, delegate(Form chooser)
+				Press(product.MouseHandler.MouseDown, product.DropButtonBounds, delegate(Form chooser)
 				{
 					CheckedListBox values = Get<CheckedListBox>(chooser, "checkedListBoxValues");
 					for (int i = 0; i < values.Items.Count; i++)
@@ -74,17 +71,51 @@ namespace PivotDataTable.Tests
 		{
 			using (Form window = new Form())
 			{
-				PivotDataTableControl control = Shown(window);
+				PivotDataTableControl control = Sales.Shown(window);
 				CubeField category = control.RowFields[0];
-				Press(category.MouseHandler, category.DropButtonBounds, delegate(Form chooser)
-				{
-					ToolBarButton descending = Get<ToolBarButton>(chooser, "toolBarButtonDescending");
-					chooser.GetType().GetMethod("toolBarOperations_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance)
-						.Invoke(chooser, new object[] { chooser, new ToolBarButtonClickEventArgs(descending) });
-				});
+				Press(category.MouseHandler.MouseDown, category.DropButtonBounds, ClickDescending);
 
 				Assert.False(category.Ascending);
 				Assert.Equal("Food", control.Cube.RowRootNode.SubItems[0].Key.Value);
+			}
+		}
+
+		[Fact]
+		public void PageFieldDescendingLeavesTheTable()
+		{
+			using (Form window = new Form())
+			{
+				PivotDataTableControl control = Sales.Shown(window);
+				CubeField year = control.PageFields[0];
+				Press(year.MouseHandler.MouseDown, year.DropButtonBounds, ClickDescending);
+
+				Assert.Equal("Drink", control.Cube.RowRootNode.SubItems[0].Key.Value);
+				Assert.Equal(150, Sales.Cell(control, null, null));
+			}
+		}
+
+		[Fact]
+		public void PressAfterPopupGoesWhereItLands()
+		{
+			using (Form window = new Form())
+			{
+				PivotDataTableControl control = Sales.Shown(window);
+				CubeView cube = control.Cube;
+				MethodInfo onMouseDown = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+				Action<MouseEventArgs> press = delegate(MouseEventArgs e)
+				{
+					// A real press captures the mouse before OnMouseDown runs.
+					cube.Capture = true;
+					onMouseDown.Invoke(cube, new object[] { e });
+				};
+				Press(press, control.PageFields[0].DropButtonBounds, delegate(Form chooser)
+				{
+					Get<Button>(chooser, "buttonCancel").PerformClick();
+				});
+
+				Rectangle rows = cube.Regions.BottomLeftArea;
+				press(new MouseEventArgs(MouseButtons.Left, 1, rows.Left + 5, rows.Top + 5, 0));
+				Assert.False(Sales.Find(cube.RowItems, "Drink").IsExpanded);
 			}
 		}
 
@@ -93,8 +124,8 @@ namespace PivotDataTable.Tests
 		{
 			using (Form window = new Form())
 			{
-				PivotDataTableControl control = Shown(window);
-				Press(control.Measures.MouseRelay, control.Measures.DropButtonBounds, delegate(Form settings)
+				PivotDataTableControl control = Sales.Shown(window);
+				Press(control.Measures.MouseRelay.MouseDown, control.Measures.DropButtonBounds, delegate(Form settings)
 				{
 					TabControl tabs = (TabControl)settings.Controls[0];
 					MeasureConfigCtrl dollars = (MeasureConfigCtrl)tabs.TabPages[0].Controls[0];
@@ -117,7 +148,7 @@ namespace PivotDataTable.Tests
 		{
 			using (Form window = new Form())
 			{
-				PivotDataTableControl control = Shown(window);
+				PivotDataTableControl control = Sales.Shown(window);
 				CubeView cube = control.Cube;
 				control.Measures.Clear();
 				FieldListItem item = null;

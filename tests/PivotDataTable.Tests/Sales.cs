@@ -1,5 +1,7 @@
 using System.Collections;
 using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -50,6 +52,19 @@ namespace PivotDataTable.Tests
 			control.Measures.Add("dollars", AggregationType.Total);
 			control.Measures.Add("units", AggregationType.Total);
 			control.ResumeConfig();
+			return control;
+		}
+
+		/// <summary>
+		/// The control docked in a shown window, as Form1 holds it.
+		/// </summary>
+		public static PivotDataTableControl Shown(Form form)
+		{
+			PivotDataTableControl control = Control();
+			control.Dock = DockStyle.Fill;
+			form.ClientSize = new Size(900, 500);
+			form.Controls.Add(control);
+			form.Show();
 			return control;
 		}
 
