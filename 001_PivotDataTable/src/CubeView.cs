@@ -11,6 +11,7 @@ using System.Text;
 using System.Data.OleDb;
 using System.Runtime.InteropServices;
 using System.Drawing.Printing;
+using System.Net;
 
 namespace PivotDataTable
 {
@@ -116,6 +117,11 @@ namespace PivotDataTable
                 }
 
                 e.HasMorePages = m_lastPage.AdvanceToNextPage();
+                if (!e.HasMorePages)
+                {
+                    // The next run, such as printing from the preview window, starts anew.
+                    m_lastPage = null;
+                }
             };
 
             m_printDialog.Document = m_printDocument;
@@ -134,6 +140,10 @@ namespace PivotDataTable
 				{
 					components.Dispose();
 				}
+				m_printDocument.Dispose();
+				m_printDialog.Dispose();
+				m_printPreview.Dispose();
+				m_pageSetup.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -1838,9 +1848,9 @@ namespace PivotDataTable
             {
                 value = 0;
             }
-            if (value > RowItems.Count - 1)
+            if (value > LayoutMetrics.DataSize.Height - 1)
             {
-                value = RowItems.Count - 1;
+                value = LayoutMetrics.DataSize.Height - 1;
             }
             vScrollBar.Value = value;
             base.OnMouseWheel(e);
@@ -2942,9 +2952,9 @@ namespace PivotDataTable
                         int i;
                         for (i = 0; i < RowFields.Count - 1; i++)
                         {
-                            buffer.AppendFormat("{0}, ", RowFields[i].DataColumn.ColumnName);
+                            buffer.AppendFormat("{0}, ", WebUtility.HtmlEncode(RowFields[i].DataColumn.ColumnName));
                         }
-                        buffer.Append(RowFields[i].DataColumn.ColumnName);
+                        buffer.Append(WebUtility.HtmlEncode(RowFields[i].DataColumn.ColumnName));
                         buffer.Append("</p>");
                     }
 
@@ -2954,9 +2964,9 @@ namespace PivotDataTable
                         int i;
                         for (i = 0; i < ColumnFields.Count - 1; i++)
                         {
-                            buffer.AppendFormat("{0}, ", ColumnFields[i].DataColumn.ColumnName);
+                            buffer.AppendFormat("{0}, ", WebUtility.HtmlEncode(ColumnFields[i].DataColumn.ColumnName));
                         }
-                        buffer.Append(ColumnFields[i].DataColumn.ColumnName);
+                        buffer.Append(WebUtility.HtmlEncode(ColumnFields[i].DataColumn.ColumnName));
                         buffer.Append("</p>");
                     }
 
@@ -2966,9 +2976,9 @@ namespace PivotDataTable
                         int i;
                         for (i = 0; i < Measures.Count - 1; i++)
                         {
-                            buffer.AppendFormat("{0}, ", Measures[i].Caption);
+                            buffer.AppendFormat("{0}, ", WebUtility.HtmlEncode(Measures[i].Caption));
                         }
-                        buffer.Append(Measures[i].Caption);
+                        buffer.Append(WebUtility.HtmlEncode(Measures[i].Caption));
                         buffer.Append("</p>");
                     }
 
@@ -3011,7 +3021,7 @@ namespace PivotDataTable
                             {
                                 for (int j = 0; j < Measures.Count; j++)
                                 {
-                                    exportRow.AddCell(Measures[j].Caption);
+                                    exportRow.AddCell(WebUtility.HtmlEncode(Measures[j].Caption));
                                 }
                             }
                         }
@@ -3036,7 +3046,7 @@ namespace PivotDataTable
                             {
                                 exportRow = exportGrid.GetRow(i + LayoutMetrics.ColumnLevels);
                                 int measureIndex = i % Measures.Count;
-                                exportRow.AddCell(Measures[measureIndex].Caption);
+                                exportRow.AddCell(WebUtility.HtmlEncode(Measures[measureIndex].Caption));
                             }
                         }
                     }
@@ -3421,7 +3431,6 @@ namespace PivotDataTable
                     if (m_firstRowIndex >= Owner.RowItems.Count * Owner.LayoutMetrics.MeasureRows)
                     {
                         m_firstRowIndex = 0;
-                        m_distIndex = 0;
                         if (m_columnsPerPage == -1)
                         {
                             m_firstColumnIndex += Convert.ToInt32(m_distList[m_distIndex]);

@@ -74,6 +74,7 @@ namespace PivotDataTable {
 			e.Graphics.IntersectClip(DisplayRectangle);
 			e.Graphics.DrawString(DataColumn.ColumnName, Font, Brushes.Black, DisplayRectangle, textFormat);
 			e.Graphics.Clip = saved;
+			saved.Dispose();
 		}
 	
 		protected override void OnGiveFeedback(GiveFeedbackEventArgs e) {

@@ -63,6 +63,12 @@ namespace PivotDataTable {
 			// Every add or remove in the row, column, page or measure collections of the new cube
 			// refreshes the item fonts.
 			set {
+				if(cube != null) {
+					cube.RowFields.CollectionChanged -= new CollectionChangeEventHandler(OnFieldsChanged);
+					cube.ColumnFields.CollectionChanged -= new CollectionChangeEventHandler(OnFieldsChanged);
+					cube.PageFields.CollectionChanged -= new CollectionChangeEventHandler(OnFieldsChanged);
+					cube.Measures.CollectionChanged -= new CollectionChangeEventHandler(OnFieldsChanged);
+				}
 				cube = value;
 				if(cube != null) {
 					cube.RowFields.CollectionChanged += new CollectionChangeEventHandler(OnFieldsChanged);
@@ -101,6 +107,9 @@ namespace PivotDataTable {
 					fi.DataColumn = c;
 		
 					found = Cube.FindFieldByColumn(c, out fCollection, out index);
+					if(!found) {
+						found = Cube.FindMeasure(c) != null;
+					}
 		
 					if(found) {
 						fi.Font = boldFont;

@@ -254,6 +254,7 @@ namespace PivotDataTable
 			TabPage page = (TabPage)Parent;
 			TabControl ctrl = (TabControl)page.Parent;
 			ctrl.TabPages.Remove(page);
+			page.Dispose();
 		}
 		public AggregationType Aggregation
 		{
@@ -306,8 +307,10 @@ namespace PivotDataTable
 			this.comboBoxAggType.DisplayMember = "_AggregationText";
 			this.comboBoxAggType.ValueMember = "Value";
 			// If Measure.Aggregation is not in the list (for example Sum on a text column), the
-			// selection is not changed.
+			// first item stays selected.
 			this.comboBoxAggType.SelectedValue = Measure.Aggregation;
+			if(this.comboBoxAggType.SelectedIndex < 0)
+				this.comboBoxAggType.SelectedIndex = 0;
 			#region Заполнение списка форматов
 			ArrayList list = new ArrayList();
 			Array formats = Enum.GetValues(typeof(NumberFormat));

@@ -534,6 +534,7 @@ namespace PivotDataTable
 			D.FillRectangle(PivotImages.RedHalftoneBrush,borderRect);
 
 			D.Clip=oldClip;
+			oldClip.Dispose();
 		}
 		#endregion
 
@@ -587,7 +588,7 @@ namespace PivotDataTable
 		public static void ShowInformation(IWin32Window owner, string message) 
 		{
 			// The caption comes from ResourceText under the key "Information".
-			MessageBox.Show(message, 
+			MessageBox.Show(owner, message, 
 				ResourceText.GetString("Information"),
 				MessageBoxButtons.OK,
 				MessageBoxIcon.Asterisk);
@@ -600,7 +601,7 @@ namespace PivotDataTable
 		public static void ShowError(IWin32Window owner, string message) 
 		{
 			// The caption comes from ResourceText under the key "Error".
-			MessageBox.Show(message, 
+			MessageBox.Show(owner, message, 
 				ResourceText.GetString("Error"),
 				MessageBoxButtons.OK,
 				MessageBoxIcon.Stop);

@@ -26,6 +26,7 @@ namespace PivotDataTable
 			if( disposing ) {
 				if( components != null )
 					components.Dispose();
+				m_GroupBrush.Dispose();
 			}
 			base.Dispose(disposing);
 		}

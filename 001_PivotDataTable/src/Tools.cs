@@ -1078,16 +1078,21 @@ namespace PivotDataTable
 			if(measure.Measure.Aggregation == AggregationType.Average || measure.Measure.Aggregation == AggregationType.Total)
 			{
 				double sum = 0;
+				int count = 0;
 				foreach(System.Data.DataRow row in cells.Rows)
 				{
+					// A null value is left out, here and from Maximum and Minimum.
+					if(row.IsNull(measure.Measure.DataColumn))
+						continue;
 					sum += Convert.ToDouble(row[measure.Measure.DataColumn]);
+					count++;
 				}
-				// With no rows, Total is 0. Average is 0/0, which gives NaN in double arithmetic
+				// With no values, Total is 0. Average is 0/0, which gives NaN in double arithmetic
 				// rather than throwing.
 				if(measure.Measure.Aggregation == AggregationType.Total)
 					return sum;
 				else	// Average
-					return sum/cells.Rows.Count;
+					return sum/count;
 			}
 			if(measure.Measure.Aggregation == AggregationType.Count)
 			{
@@ -1101,7 +1106,8 @@ namespace PivotDataTable
 				double max = double.MinValue;
 				foreach(System.Data.DataRow row in cells.Rows)
 				{
-					max = Math.Max(max,Convert.ToDouble(row[measure.Measure.DataColumn]));
+					if(!row.IsNull(measure.Measure.DataColumn))
+						max = Math.Max(max,Convert.ToDouble(row[measure.Measure.DataColumn]));
 				}
 				return max;
 			}
@@ -1112,7 +1118,8 @@ namespace PivotDataTable
 				double min = double.MaxValue;
 				foreach(System.Data.DataRow row in cells.Rows)
 				{
-					min = Math.Min(min,Convert.ToDouble(row[measure.Measure.DataColumn]));
+					if(!row.IsNull(measure.Measure.DataColumn))
+						min = Math.Min(min,Convert.ToDouble(row[measure.Measure.DataColumn]));
 				}
 				return min;
 			}

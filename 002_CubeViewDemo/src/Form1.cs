@@ -161,8 +161,9 @@ namespace CubeViewDemo
 			{
 				System.Windows.Forms.Application.Run( new Form1() );
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 
 		}

@@ -86,6 +86,21 @@ namespace PivotDataTable.Tests
 		}
 
 		[Fact]
+		public void NullMeasureValuesAreLeftOut()
+		{
+			DataTable table = Sales.Table();
+			table.Rows.Add("Food", "Bread", "USA", 1998, DBNull.Value, 1);
+			PivotDataTableControl control = Sales.Control(table);
+			control.Measures.Clear();
+			control.Measures.Add("dollars", AggregationType.Average);
+			control.Measures.Add("dollars", AggregationType.Minimum);
+
+			Assert.Equal(30, Sales.Cell(control, null, null, 0));
+			Assert.Equal(10, Sales.Cell(control, null, null, 1));
+			Assert.Equal(45, Sales.Cell(control, "Bread", null, 0));
+		}
+
+		[Fact]
 		public void CollapseAndExpand()
 		{
 			PivotDataTableControl control = Sales.Control();

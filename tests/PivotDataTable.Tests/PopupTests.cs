@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
@@ -140,6 +141,27 @@ namespace PivotDataTable.Tests
 				Assert.Equal(AggregationType.Maximum, control.Measures[0].Aggregation);
 				Assert.Equal(NumberFormat.Currency, control.Measures[0].NumberFormat);
 				Assert.Equal(50, Sales.Cell(control, null, null));
+			}
+		}
+
+		[Fact]
+		public void MeasureSettingsOnATextColumnOfferCounts()
+		{
+			using (Form window = new Form())
+			{
+				PivotDataTableControl control = Sales.Shown(window);
+				DataColumn code = control.Table.Columns.Add("code", typeof(string));
+				foreach (DataRow row in control.Table.Rows)
+					row[code] = "2";
+				control.Measures.Clear();
+				control.Measures.Add("code", AggregationType.Total);
+				Press(control.Measures.MouseRelay.MouseDown, control.Measures.DropButtonBounds, delegate(Form settings)
+				{
+					((Button)settings.AcceptButton).PerformClick();
+				});
+
+				Assert.Equal(AggregationType.Count, control.Measures[0].Aggregation);
+				Assert.Equal(5, Sales.Cell(control, null, null));
 			}
 		}
 

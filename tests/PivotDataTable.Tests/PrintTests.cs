@@ -19,6 +19,14 @@ namespace PivotDataTable.Tests
 			document.PrintController = preview;
 			document.Print();
 			Assert.Equal(6, preview.GetPreviewPageInfo().Length);
+			// With room for three rows a page, the six rows take two pages a column. A second run
+			// on the same document, as the preview window's Print makes, starts from the first
+			// page again.
+			document.DefaultPageSettings.Margins = new Margins(100, 100, 500, 500);
+			document.Print();
+			Assert.Equal(12, preview.GetPreviewPageInfo().Length);
+			document.Print();
+			Assert.Equal(12, preview.GetPreviewPageInfo().Length);
 		}
 	}
 }
