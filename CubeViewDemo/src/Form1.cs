@@ -171,11 +171,11 @@ namespace CubeViewDemo
 		static private void FixSource()
 		{
 			string path = System.Windows.Forms.Application.StartupPath;
-			string proejctFileName = path + "\\PivotDemo.csproj";
+			string projectFileName = path + "\\PivotDemo.csproj";
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			// With no resolver, loading the project file never fetches external DTDs or entities.
 			doc.XmlResolver = null;
-			doc.Load(proejctFileName);
+			doc.Load(projectFileName);
 			System.Xml.XmlElement csharpNode
 				= (System.Xml.XmlElement)doc.SelectSingleNode("/VisualStudioProject/CSHARP");
 			// Any of these attributes, or the nodes selected below, can be absent;
@@ -204,7 +204,7 @@ namespace CubeViewDemo
 			// The placeholder is matched with its surrounding double quotes, and the replacement
 			// brings its own single quotes, so the attribute stays quoted.
 			outXml = outXml.Replace("\"{{{PostBuildEvent}}}\"", outputDlls);
-			using(System.IO.StreamWriter writer = new System.IO.StreamWriter(proejctFileName))
+			using(System.IO.StreamWriter writer = new System.IO.StreamWriter(projectFileName))
 			{
 				writer.Write(outXml);
 			}

@@ -134,10 +134,10 @@ namespace PivotDataTable {
 					else {
 						// Different collections: inserting first cannot shift the source index.
 						if(fromCollection != TargetFields) {
-							CubeField legacyParent = fromCollection[index];
+							CubeField field = fromCollection[index];
 	
 							Cube.SuspendConfig();
-								TargetFields.InsertFieldInternal(TargetIndex, legacyParent);
+								TargetFields.InsertFieldInternal(TargetIndex, field);
 								fromCollection.RemoveAt(index);
 							Cube.ResumeConfig();
 						}
@@ -152,21 +152,21 @@ namespace PivotDataTable {
 								// so the insert does not shift it. For example, index 1 with
 								// target 4 ends at position 3.
 								if(index < TargetIndex) {
-									CubeField legacyParent = fromCollection[index];
+									CubeField field = fromCollection[index];
 							
 									Cube.SuspendConfig();
-										TargetFields.InsertFieldInternal(TargetIndex, legacyParent);
+										TargetFields.InsertFieldInternal(TargetIndex, field);
 										fromCollection.RemoveAt(index);
 									Cube.ResumeConfig();								
 								}
 								else {
 									// Moving back: remove, then insert. The target is below index,
 									// so the removal does not shift it.
-									CubeField legacyParent = fromCollection[index];
+									CubeField field = fromCollection[index];
 							
 									Cube.SuspendConfig();
 										fromCollection.RemoveAt(index);
-										TargetFields.InsertFieldInternal(TargetIndex, legacyParent);
+										TargetFields.InsertFieldInternal(TargetIndex, field);
 									Cube.ResumeConfig();
 								}				
 							}

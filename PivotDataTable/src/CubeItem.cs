@@ -11,7 +11,7 @@ namespace PivotDataTable
 		private CubeItemCollection m_VisibleSubNodes;
 		private CubeItem m_ParentNode;
 		private Rectangle m_ClientRect;
-		private bool m_Visible = true;
+		private bool m_Expanded = true;
 
         /// <summary>
         /// Both child collections are created with this item as owner, so items added through them
@@ -75,11 +75,11 @@ namespace PivotDataTable
 
 		public bool IsExpanded {
 			get {
-				return m_Visible;
+				return m_Expanded;
 			}
 			set {
-				if (m_Visible != value) {
-					m_Visible = value;
+				if (m_Expanded != value) {
+					m_Expanded = value;
 				}
 			}
 		}

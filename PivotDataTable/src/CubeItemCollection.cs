@@ -26,22 +26,22 @@ namespace PivotDataTable
         /// </summary>
         public CubeItem Add(KeyItem key, bool sortAscending) {
             CubeItem node = new CubeItem(m_Owner, key);
-            int num;
+            int index;
             if (sortAscending) {
-                num = base.InnerList.BinarySearch(key, PaintHelper.AscendingState);
+                index = base.InnerList.BinarySearch(key, PaintHelper.AscendingComparer);
             }
             else {
-                num = base.InnerList.BinarySearch(key, PaintHelper.DescendingState);
+                index = base.InnerList.BinarySearch(key, PaintHelper.DescendingComparer);
             }
             // A non-negative result means the key is already present; duplicates are refused
             // rather than inserted.
-            if (num >= 0) {
+            if (index >= 0) {
                 throw new CubeException(ResourceText.GetErrorMessage("DuplicateKeyValue", new object[0]));
             }
-            // A failed BinarySearch returns the complement of the insertion point, so ~num is
+            // A failed BinarySearch returns the complement of the insertion point, so ~index is
             // where the key keeps the list sorted.
-            num = ~num;
-            base.InnerList.Insert(num, node);
+            index = ~index;
+            base.InnerList.Insert(index, node);
             return node;
         }
 
@@ -50,18 +50,18 @@ namespace PivotDataTable
         }
 
         public void Add(CubeItem node, bool sortAscending) {
-            int num;
+            int index;
             if (sortAscending) {
-                num = base.InnerList.BinarySearch(node.Key, PaintHelper.AscendingState);
+                index = base.InnerList.BinarySearch(node.Key, PaintHelper.AscendingComparer);
             }
             else {
-                num = base.InnerList.BinarySearch(node.Key, PaintHelper.DescendingState);
+                index = base.InnerList.BinarySearch(node.Key, PaintHelper.DescendingComparer);
             }
-            if (num >= 0) {
+            if (index >= 0) {
                 throw new CubeException(ResourceText.GetErrorMessage("DuplicateKeyValue", new object[0]));
             }
-            num = ~num;
-            base.InnerList.Insert(num, node);
+            index = ~index;
+            base.InnerList.Insert(index, node);
         }
 
         public void Add(CubeItem node) {
@@ -75,10 +75,10 @@ namespace PivotDataTable
             get {
                 int index;
                 if (sortAscending) {
-                    index = base.InnerList.BinarySearch(key, PaintHelper.AscendingState);
+                    index = base.InnerList.BinarySearch(key, PaintHelper.AscendingComparer);
                 }
                 else {
-                    index = base.InnerList.BinarySearch(key, PaintHelper.DescendingState);
+                    index = base.InnerList.BinarySearch(key, PaintHelper.DescendingComparer);
                 }
                 if (index < 0) {
                     return null;

@@ -313,10 +313,10 @@ namespace PivotDataTable
                         for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                         {
                             object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                            KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
+                            KeyItem itemKey = axis.Fields[fieldIndex].Keys[o];
                             if (itemKey == null)
                             {
-                                itemKey = axis.Fields[fieldIndex].Sorts.AddKey(o);
+                                itemKey = axis.Fields[fieldIndex].Keys.AddKey(o);
                             }
 
                             CubeItem childItem = parentItem.ChildItems[itemKey];
@@ -334,10 +334,10 @@ namespace PivotDataTable
                 for (int i = 0; i < PageFields.Count; i++)
                 {
                     object o = dataRow[PageFields[i].DataColumn];
-                    KeyItem itemKey = PageFields[i].Sorts[o];
+                    KeyItem itemKey = PageFields[i].Keys[o];
                     if (itemKey == null)
                     {
-                        itemKey = PageFields[i].Sorts.AddKey(o);
+                        itemKey = PageFields[i].Keys.AddKey(o);
                     }
                 }
 
@@ -442,7 +442,7 @@ namespace PivotDataTable
                 for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                 {
                     object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                    KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
+                    KeyItem itemKey = axis.Fields[fieldIndex].Keys[o];
                     if (itemKey != null && !itemKey.IsEnabled)
                     {
                         return true;
@@ -453,7 +453,7 @@ namespace PivotDataTable
             for (int i = 0; i < PageFields.Count; i++)
             {
                 object o = dataRow[PageFields[i].DataColumn];
-                KeyItem itemKey = PageFields[i].Sorts[o];
+                KeyItem itemKey = PageFields[i].Keys[o];
                 if (itemKey != null && !itemKey.IsEnabled)
                 {
                     return true;
@@ -475,7 +475,7 @@ namespace PivotDataTable
                     for (int fieldIndex = 0; fieldIndex < axis.Fields.Count; fieldIndex++)
                     {
                         object o = dataRow[axis.Fields[fieldIndex].DataColumn];
-                        KeyItem itemKey = axis.Fields[fieldIndex].Sorts[o];
+                        KeyItem itemKey = axis.Fields[fieldIndex].Keys[o];
                         CubeItem item = parentItem.SubItems[itemKey, axis.Fields[fieldIndex].Ascending];
                         if (item == null)
                         {
@@ -629,7 +629,7 @@ namespace PivotDataTable
             Region clip;
 
             // Page fields.
-            if (PageFields.AutoRefresh)
+            if (PageFields.Visible)
             {
                 clip = g.Clip;
                 g.IntersectClip(Regions.PageArea);
@@ -1513,7 +1513,7 @@ namespace PivotDataTable
                         if (measureDrag.IsMoved)
                         {
                             Invalidate();
-                            measureDrag.OnMouseMove();
+                            measureDrag.ClearMoved();
                         }
                     }
                     else if (DragItem is RowResizeItem)
@@ -2132,7 +2132,7 @@ namespace PivotDataTable
                     return;
                 }
 
-                if (PageFields.AutoRefresh && Regions.PageArea.Contains(x, y))
+                if (PageFields.Visible && Regions.PageArea.Contains(x, y))
                 {
                     collection = PageFields;
                     index = PageFields.Count;
@@ -2151,31 +2151,31 @@ namespace PivotDataTable
 		
         public void UpdateMeasureOrientation(int x, int y)
 		{
-			MeasureDragItem view = (MeasureDragItem)DragItem;
+			MeasureDragItem measureDrag = (MeasureDragItem)DragItem;
 			if( Measures.Count == 1 )
 			{
                 if (Regions.PageArea.Contains(x, y))
 				{
-                    view.Orientation = FieldOrientation.Page;
+                    measureDrag.Orientation = FieldOrientation.Page;
 				}
 				else
 				{
-                    view.Orientation = FieldOrientation.None;
+                    measureDrag.Orientation = FieldOrientation.None;
 				}
 			}
 			else
 			{
                 if (Regions.BottomLeftArea.Contains(x, y))
 				{
-                    view.Orientation = FieldOrientation.Row;
+                    measureDrag.Orientation = FieldOrientation.Row;
 				}
                 else if (Regions.ColumnFieldArea.Contains(x, y))
 				{
-                    view.Orientation = FieldOrientation.Column;
+                    measureDrag.Orientation = FieldOrientation.Column;
 				}
 				else
 				{
-                    view.Orientation = FieldOrientation.None;
+                    measureDrag.Orientation = FieldOrientation.None;
 				}
 			}
 		}
@@ -3460,15 +3460,15 @@ namespace PivotDataTable
         {
             private const int xlVAlignTop = -4160; // From documentation.
 
-            private CubeView m_tableControl;
+            private CubeView m_cube;
             private int m_intRet;
             private object m_ExcelApp = null;
-            private object m_ExcelWkbk = null;
-            private object m_ExcelNewWkSheet = null;
+            private object m_ExcelWorkbooks = null;
+            private object m_ExcelNewWorkbook = null;
             private object m_ExcelAllWkSheets = null;
             private object m_ExcelActiveSheet = null;
             private object m_ExcelCells = null;
-            private volatile bool m_canCancel = false;
+            private volatile bool m_isCancelled = false;
 		
             /// <summary>
             /// Constructor function for the Excel interface.
@@ -3476,70 +3476,70 @@ namespace PivotDataTable
             /// <param name="cube"></param>
             public ExcelExporter(CubeView cube)
             {
-                m_tableControl = cube;
+                m_cube = cube;
             }
 
             private CubeFieldCollection RowFields
             {
-                get { return m_tableControl.RowFields; }
+                get { return m_cube.RowFields; }
             }
             
             private CubeFieldCollection ColumnFields
             {
-                get { return m_tableControl.ColumnFields; }
+                get { return m_cube.ColumnFields; }
             }
             
             private MeasureCollection Measures
             {
-                get { return m_tableControl.Measures; }
+                get { return m_cube.Measures; }
             }
 
             private LayoutMetrics LayoutMetrics
             {
-                get { return m_tableControl.LayoutMetrics; }
+                get { return m_cube.LayoutMetrics; }
             }
 
             private CubeItem RowRootNode
             {
-                get { return m_tableControl.RowRootNode; }
+                get { return m_cube.RowRootNode; }
             }
 
             private CubeItem ColumnRootNode
             {
-                get { return m_tableControl.ColumnRootNode; }
+                get { return m_cube.ColumnRootNode; }
             }
             
             private ArrayList RowKeys
             {
-                get { return m_tableControl.RowItems; }
+                get { return m_cube.RowItems; }
             }
             
             private ArrayList ColKeys
             {
-                get { return m_tableControl.ColumnItems; }
+                get { return m_cube.ColumnItems; }
             }
 
             private CellStore CellIndex
             {
-                get { return m_tableControl.CellIndex; }
+                get { return m_cube.CellIndex; }
             }
 
             private int AxisIndex
             {
-                get { return m_tableControl.m_rowIndex; }
+                get { return m_cube.m_rowIndex; }
             }
 
             public bool IsCancelled
             {
                 get
                 {
-                    return m_canCancel;
+                    return m_isCancelled;
                 }
             }
 
             public void Cancel()
             {
-                m_canCancel = true;
+                m_isCancelled = true;
             }
 
             private void ExportRowItem(CubeItem item, object sheet, int x, int y)
@@ -3713,11 +3713,11 @@ namespace PivotDataTable
                 ComInvoker.SetProperty(m_ExcelApp, "SheetsInNewWorkbook", 1);
 
                 // Add a new workbook
-                m_ExcelWkbk = ComInvoker.GetProperty(m_ExcelApp, "Workbooks");
-                m_ExcelNewWkSheet = ComInvoker.InvokeMethod(m_ExcelWkbk, "Add", System.Reflection.Missing.Value);
+                m_ExcelWorkbooks = ComInvoker.GetProperty(m_ExcelApp, "Workbooks");
+                m_ExcelNewWorkbook = ComInvoker.InvokeMethod(m_ExcelWorkbooks, "Add", System.Reflection.Missing.Value);
 
                 // set the worksheet's sheet name
-                m_ExcelAllWkSheets = ComInvoker.GetProperty(m_ExcelNewWkSheet, "Worksheets");
+                m_ExcelAllWkSheets = ComInvoker.GetProperty(m_ExcelNewWorkbook, "Worksheets");
                 m_ExcelActiveSheet = ComInvoker.GetProperty(m_ExcelAllWkSheets, "Item", 1);
                 ComInvoker.SetProperty(m_ExcelActiveSheet, "Name", "CubeView");
 
@@ -3968,13 +3968,13 @@ namespace PivotDataTable
                 {
                     m_intRet = Marshal.ReleaseComObject(m_ExcelAllWkSheets);
                 }
-                if (m_ExcelNewWkSheet != null)
+                if (m_ExcelNewWorkbook != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelNewWkSheet);
+                    m_intRet = Marshal.ReleaseComObject(m_ExcelNewWorkbook);
                 }
-                if (m_ExcelWkbk != null)
+                if (m_ExcelWorkbooks != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelWkbk);
+                    m_intRet = Marshal.ReleaseComObject(m_ExcelWorkbooks);
                 }
                 if (m_ExcelApp != null)
                 {

@@ -32,7 +32,7 @@ namespace PivotDataTable
 		public CubeField TargetField;
 		private System.Collections.ArrayList chkValsVal;
 		private System.ComponentModel.IContainer components = null;
-		private bool bChkValsValChanged = false;
+		private bool bChkValsValLoaded = false;
 		private bool bChkValsValItemchecked = false;
 		#endregion
 
@@ -359,9 +359,9 @@ namespace PivotDataTable
 		#region Field Chooser Load
 		private void FieldChooser_Load(object sender, System.EventArgs e) {
 			// TargetField must be assigned before the form loads.
-			chkValsVal = new System.Collections.ArrayList(TargetField.Sorts.Count);
+			chkValsVal = new System.Collections.ArrayList(TargetField.Keys.Count);
 			int index;
-			foreach (KeyItem keyItem in TargetField.Sorts) {
+			foreach (KeyItem keyItem in TargetField.Keys) {
 				index = checkedListBoxValues.Items.Add(keyItem);
 				if(keyItem.IsEnabled) {
 					checkedListBoxValues.SetItemChecked(index, true);
@@ -372,7 +372,7 @@ namespace PivotDataTable
 			}
 			// Armed only after the initial ticks are set, so the ItemCheck events raised during
 			// loading are not counted as user changes.
-			bChkValsValChanged = true;
+			bChkValsValLoaded = true;
 		}
 		#endregion
 
@@ -386,7 +386,7 @@ namespace PivotDataTable
 		/// touched. The real comparison happens on OK.
 		/// </summary>
 		private void checkedListBoxValues_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e) {
-			if (bChkValsValChanged) {
+			if (bChkValsValLoaded) {
 				bChkValsValItemchecked = true;
 			}
 		}

@@ -30,7 +30,7 @@ namespace PivotDataTable {
             Rectangle mainRect = Cube.DisplayRectangle;
 
             int pageFieldsHeight;
-            if (Cube.PageFields.AutoRefresh)
+            if (Cube.PageFields.Visible)
                 pageFieldsHeight = Cube.RowHeight;
             else
                 pageFieldsHeight = 0;
@@ -72,7 +72,7 @@ namespace PivotDataTable {
             Rectangle rc1;
             // When page fields are hidden the first rule has zero height at the top, so rc1.Bottom
             // equals mainRect.Top and everything below starts at the top edge.
-            if (Cube.PageFields.AutoRefresh)
+            if (Cube.PageFields.Visible)
                 rc1 = new Rectangle(mainRect.Left, mainRect.Top + pageFieldsHeight, mainRect.Width, 2);
             else
                 rc1 = new Rectangle(mainRect.Left, mainRect.Top, mainRect.Width, 0);

@@ -186,14 +186,14 @@ namespace PivotDataTable
 				measureColumns = Cube.Measures.Count;
 
 			// These run last, after every count and flag above holds its new value.
-			pd();
-			pf();
+			ComputeHeaderSize();
+			ComputeDataSize();
 		}
 
 		/// <summary>
 		///		Header size in levels: row levels wide, column levels high
 		/// </summary>
-		private void pd()
+		private void ComputeHeaderSize()
 		{
 			headerSize = new Size(rowLevels, columnLevels);
 		}
@@ -202,7 +202,7 @@ namespace PivotDataTable
 		///		Data size in cells: one column per column item and measure column, one row per
 		///		row item and measure row
 		/// </summary>
-		private void pf()
+		private void ComputeDataSize()
 		{
 			dataSize = new Size(Cube.ColumnItems.Count * measureColumns, Cube.RowItems.Count * measureRows);
 		}

@@ -15,7 +15,7 @@ namespace PivotDataTable
 		private CubeView cube;
 		private Rectangle buttonBounds;
 		private MouseEventForwarder handler;
-		private Rectangle cursorBounds;
+		private Rectangle dragBox;
 		private FieldOrientation orientation = FieldOrientation.Column;
 		private int minWidth = 0;
 		private int width = 0;
@@ -353,10 +353,10 @@ namespace PivotDataTable
 		internal void OnMouseMove(MouseEventArgs e)
 		{
 			// A drag starts only while the left button is held and the pointer leaves
-			// cursorBounds. An empty cursorBounds means no press is being tracked.
+			// dragBox. An empty dragBox means no press is being tracked.
 			if((e.Button & System.Windows.Forms.MouseButtons.Left) ==
-				System.Windows.Forms.MouseButtons.Left && cursorBounds != Rectangle.Empty &&
-				!cursorBounds.Contains(e.X, e.Y))
+				System.Windows.Forms.MouseButtons.Left && dragBox != Rectangle.Empty &&
+				!dragBox.Contains(e.X, e.Y))
 			{
 				Cursor.Current = PivotImages.MoveFieldCursor;
 
@@ -379,7 +379,7 @@ namespace PivotDataTable
 			}
 
 			// The drag box round the press point is what OnMouseMove tests.
-			this.cursorBounds = PaintHelper.GetDragBox(e.X, e.Y);
+			this.dragBox = PaintHelper.GetDragBox(e.X, e.Y);
 		}
 
 		/// <summary>
@@ -457,8 +457,8 @@ namespace PivotDataTable
 		/// <param name="e">Event args</param>
 		internal void OnMouseUp(MouseEventArgs e)
 		{
-			// Resetting cursorBounds on release or leave stops later moves from starting a drag.
-			this.cursorBounds = Rectangle.Empty;
+			// Resetting dragBox on release or leave stops later moves from starting a drag.
+			this.dragBox = Rectangle.Empty;
 		}
 
 		/// <summary>
@@ -467,7 +467,7 @@ namespace PivotDataTable
 		/// <param name="e">Event args</param>
 		internal void OnMouseLeave(EventArgs e)
 		{
-			this.cursorBounds = Rectangle.Empty;
+			this.dragBox = Rectangle.Empty;
 		}
 
 		/// <summary>

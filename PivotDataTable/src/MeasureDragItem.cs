@@ -5,7 +5,7 @@ namespace PivotDataTable {
 	/// A drag of the measures header. Orientation is where they would land: Row or Column moves
 	/// them there, Page keeps them as they are, and None removes them. It starts where the
 	/// measures are, so a drop without a move changes nothing. Setting another orientation marks
-	/// the operation as moved until OnMouseMove.
+	/// the operation as moved until ClearMoved.
 	/// </summary>
 	internal class MeasureDragItem : ActionBase {
 		private CubeView cube = null;
@@ -31,7 +31,7 @@ namespace PivotDataTable {
 				return isMoved;
 			}
 		}
-		internal void OnMouseMove() {
+		internal void ClearMoved() {
 			isMoved = false;
 		}
 		internal override void Execute() {

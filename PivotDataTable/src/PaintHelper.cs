@@ -15,21 +15,21 @@ namespace PivotDataTable
 		/// changes the format for every later caller.
 		/// </summary>
 		private static StringFormat strFormat;
-		private static ToggleState ascendingState;
-		private static ToggleState descendingState;
+		private static KeyComparer ascendingComparer;
+		private static KeyComparer descendingComparer;
 
 		private PaintHelper()
 		{
 		}
 
 		/// <summary>
-		/// Runs once, before first use. The sort states and the text format exist before any
+		/// Runs once, before first use. The sort comparers and the text format exist before any
 		/// property returns them.
 		/// </summary>
 		static PaintHelper()
 		{
-			ascendingState=new ToggleState(true);
-			descendingState=new ToggleState(false);
+			ascendingComparer=new KeyComparer(true);
+			descendingComparer=new KeyComparer(false);
 			// Cloned so that changing the alignment leaves the shared GenericDefault unchanged.
 			strFormat=(StringFormat)StringFormat.GenericDefault.Clone();
 			// Far means right-aligned for left-to-right text. Together with the vertical centre,
@@ -565,20 +565,20 @@ namespace PivotDataTable
 		#endregion
 
 		/// <summary>
-		/// Zustand für aufsteigende Sortierung
+		/// Vergleicher für aufsteigende Sortierung
 		/// </summary>
-		public static ToggleState AscendingState 
+		public static KeyComparer AscendingComparer 
 		{
-			get {return ascendingState;}
+			get {return ascendingComparer;}
 		}
 		/// <summary>
-		/// Zustand für absteigende Sortierung
+		/// Vergleicher für absteigende Sortierung
 		/// </summary>
-		public static ToggleState DescendingState 
+		public static KeyComparer DescendingComparer 
 		{
-			// Shared instance, like AscendingState. The false passed in the static constructor
+			// Shared instance, like AscendingComparer. The false passed in the static constructor
 			// marks descending.
-			get {return descendingState;}
+			get {return descendingComparer;}
 		}
 		/// <summary>
 		/// Anzeigen einer Information per MessageBox

@@ -128,15 +128,15 @@ namespace PivotDataTable
 		}
 
         /// <summary>
-        /// Page field visibility is the page field collection's AutoRefresh flag, the same flag
+        /// Page field visibility is the page field collection's Visible flag, the same flag
         /// that sets the page band height in layout.
         /// </summary>
         public bool PageFieldsVisible {
             get {
-               return this.Cube.PageFields.AutoRefresh;
+               return this.Cube.PageFields.Visible;
             }
             set {
-                this.Cube.PageFields.AutoRefresh = value;
+                this.Cube.PageFields.Visible = value;
             }
         }
 

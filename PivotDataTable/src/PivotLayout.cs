@@ -170,17 +170,16 @@ namespace PivotDataTable
 		/// </summary>
 		public void RebuildLayout()
 		{
-			// A is the level (x) and C the next free row (y). Each top-level record starts below
-			// the rows used by the previous one.
-			int A = 0;
-			int C = 0;
+			// Each top-level record starts at level 0, below the rows used by the previous one.
+			int nLevel = 0;
+			int nRow = 0;
 
 			this.visibleNodes.Clear();
 
 			for (int i = 0; i < this.rootNode.SubItems.Count; i++)
 			{
 				CubeItem oRec = this.rootNode.SubItems[i];
-				C += CalculateRecordRectangle(oRec, A, C, this.visibleNodes);
+				nRow += CalculateRecordRectangle(oRec, nLevel, nRow, this.visibleNodes);
 			}
 
 			// The root record is always the last entry, after every record placed above.

@@ -19,18 +19,18 @@ namespace PivotDataTable
 		/// Format arguments are applied only when some are passed, so a resource text containing
 		/// literal braces stays usable without arguments.
 		/// </summary>
-		public static string GetString(string boxType,params object[] parms) 
+		public static string GetString(string name,params object[] parms) 
 		{	
-			string msg = _rm.GetString(boxType);
+			string msg = _rm.GetString(name);
 			if((parms != null) && (parms.Length > 0))
 				msg = string.Format(msg,parms);
 			return msg;
 		}
 
 		private static ResourceManager _errm = new ResourceManager("PivotDataTable.Resources.ErrorMessages",System.Reflection.Assembly.GetExecutingAssembly());
-		public static string GetErrorMessage(string boxType,params object[] parms) 
+		public static string GetErrorMessage(string name,params object[] parms) 
 		{	
-			string msg = _errm.GetString(boxType);
+			string msg = _errm.GetString(name);
 			if((parms != null) && (parms.Length > 0))
 				msg = string.Format(msg,parms);
 			return msg;
@@ -427,27 +427,27 @@ namespace PivotDataTable
 
 	internal class CubeFieldMouseHandler : IMouseHandler
 	{
-		private CubeField hostCell;
+		private CubeField field;
 		public CubeFieldMouseHandler(CubeField field)
 		{
-			hostCell = field;
+			this.field = field;
 		}
 
 		public void MouseDown(MouseEventArgs e)
 		{
-			hostCell.OnMouseDown(e);
+			field.OnMouseDown(e);
 		}
 		public void MouseMove(MouseEventArgs e)
 		{
-			hostCell.OnMouseMove(e);
+			field.OnMouseMove(e);
 		}
 		public void MouseLeave(EventArgs e)
 		{
-			hostCell.OnMouseLeave(e);
+			field.OnMouseLeave(e);
 		}
 		public void MouseUp(MouseEventArgs e)
 		{
-			hostCell.OnMouseUp(e);
+			field.OnMouseUp(e);
 		}
 	}
 
@@ -458,8 +458,8 @@ namespace PivotDataTable
 		private int direction = 0;
 		private PivotLayout dimension;
 		private DataColumn dataColumn;
-		private int dataColumnIndex = 0;
-		private KeyItemCollection sorts = new KeyItemCollection();
+		private int position = 0;
+		private KeyItemCollection keys = new KeyItemCollection();
 		private FieldItemCollection members = new FieldItemCollection();
 
 		private bool ascending = true;
@@ -521,19 +521,19 @@ namespace PivotDataTable
 		{
 			get
 			{
-				return dataColumnIndex;
+				return position;
 			}
 			set
 			{
-				dataColumnIndex = value;
+				position = value;
 			}
 		}
 
-		internal KeyItemCollection Sorts
+		internal KeyItemCollection Keys
 		{
 			get
 			{
-				return sorts;
+				return keys;
 			}
 		}
 
@@ -751,7 +751,7 @@ namespace PivotDataTable
 		#region Code
 		private PivotLayout dimension;
 		private System.ComponentModel.CollectionChangeEventHandler collectionChanged;
-		private bool autoRefresh = true; 
+		private bool visible = true; 
 		
 		internal CubeFieldCollection(PivotLayout dimension)
 		{
@@ -933,17 +933,17 @@ namespace PivotDataTable
 		/// <summary>
 		/// Layout is updated only when the value actually changes.
 		/// </summary>
-		internal bool AutoRefresh
+		internal bool Visible
 		{
 			get
 			{
-				return autoRefresh;
+				return visible;
 			}
 			set
 			{
-				if(autoRefresh != value)
+				if(visible != value)
 				{
-					autoRefresh = value;
+					visible = value;
 					Cube.UpdateLayout();
 				}
 			}
@@ -1028,8 +1028,8 @@ namespace PivotDataTable
 						return null;
 					hashTable = h;
 				}
-				CubeCell cells = (CubeCell)hashTable[items[items.Length-1]];
-				return cells;
+				CubeCell cell = (CubeCell)hashTable[items[items.Length-1]];
+				return cell;
 			}
 		}
 
@@ -1057,13 +1057,13 @@ namespace PivotDataTable
 				}
 				hashTable = h;
 			}
-			CubeCell cells = (CubeCell)hashTable[items[items.Length-1]];
-			if(cells == null)
+			CubeCell cell = (CubeCell)hashTable[items[items.Length-1]];
+			if(cell == null)
 			{
-				cells = new CubeCell();
-				hashTable.Add(items[items.Length-1], cells);
+				cell = new CubeCell();
+				hashTable.Add(items[items.Length-1], cell);
 			}                   
-			return cells;
+			return cell;
 		}
 
 
@@ -1073,13 +1073,13 @@ namespace PivotDataTable
 			table.Clear();
 		}
 
-		private double CalculateMeasureValue(CubeCell cells, MeasureValue measure)
+		private double CalculateMeasureValue(CubeCell cell, MeasureValue measure)
 		{
 			if(measure.Measure.Aggregation == AggregationType.Average || measure.Measure.Aggregation == AggregationType.Total)
 			{
 				double sum = 0;
 				int count = 0;
-				foreach(System.Data.DataRow row in cells.Rows)
+				foreach(System.Data.DataRow row in cell.Rows)
 				{
 					// A null value is left out, here and from Maximum and Minimum.
 					if(row.IsNull(measure.Measure.DataColumn))
@@ -1096,7 +1096,7 @@ namespace PivotDataTable
 			}
 			if(measure.Measure.Aggregation == AggregationType.Count)
 			{
-				return cells.Rows.Count;
+				return cell.Rows.Count;
 
 			}
 			if(measure.Measure.Aggregation == AggregationType.Maximum)
@@ -1104,7 +1104,7 @@ namespace PivotDataTable
 				// Starting from double.MinValue means a cell with no rows reports double.MinValue
 				// as its maximum.
 				double max = double.MinValue;
-				foreach(System.Data.DataRow row in cells.Rows)
+				foreach(System.Data.DataRow row in cell.Rows)
 				{
 					if(!row.IsNull(measure.Measure.DataColumn))
 						max = Math.Max(max,Convert.ToDouble(row[measure.Measure.DataColumn]));
@@ -1116,7 +1116,7 @@ namespace PivotDataTable
 				// Starting from double.MaxValue means a cell with no rows reports double.MaxValue
 				// as its minimum.
 				double min = double.MaxValue;
-				foreach(System.Data.DataRow row in cells.Rows)
+				foreach(System.Data.DataRow row in cell.Rows)
 				{
 					if(!row.IsNull(measure.Measure.DataColumn))
 						min = Math.Min(min,Convert.ToDouble(row[measure.Measure.DataColumn]));
@@ -1131,7 +1131,7 @@ namespace PivotDataTable
 				// Keys are the raw column values, so equality follows each boxed value's Equals.
 				// For example, rows 5, 5 and 7 count as 2. A DBNull value counts as one distinct
 				// key.
-				foreach(System.Data.DataRow row in cells.Rows)
+				foreach(System.Data.DataRow row in cell.Rows)
 				{
 					// Trick to avoid value duplication into the hashtable 
 					tempHashTable[row[measure.Measure.DataColumn]] = null;
@@ -1148,19 +1148,19 @@ namespace PivotDataTable
 		/// </summary>
 		private void RecursiveRecalc(Hashtable hashTable)
 		{
-			foreach(object newHashTable in hashTable.Values)
+			foreach(object entry in hashTable.Values)
 			{
-				if(newHashTable is System.Collections.Hashtable)
+				if(entry is System.Collections.Hashtable)
 				{
-					RecursiveRecalc((Hashtable)newHashTable);
+					RecursiveRecalc((Hashtable)entry);
 				}
-				else if(newHashTable is CubeCell)
+				else if(entry is CubeCell)
 				{
-					CubeCell cells = (CubeCell)newHashTable;
-					for(int i=0;i<cells.MeasureValues.Count;i++)
+					CubeCell cell = (CubeCell)entry;
+					for(int i=0;i<cell.MeasureValues.Count;i++)
 					{
-						MeasureValue m = cells.MeasureValues[i];
-						m.Value = CalculateMeasureValue(cells,m);
+						MeasureValue m = cell.MeasureValues[i];
+						m.Value = CalculateMeasureValue(cell,m);
 					}
 				}
 			}
@@ -1173,16 +1173,16 @@ namespace PivotDataTable
 
 		private void RecursiveClearCachedTable(Hashtable hashTable)
 		{
-			foreach(object newHashTable in hashTable.Values)
+			foreach(object entry in hashTable.Values)
 			{
-				if(newHashTable is System.Collections.Hashtable)
+				if(entry is System.Collections.Hashtable)
 				{
-					RecursiveClearCachedTable((Hashtable)newHashTable);
+					RecursiveClearCachedTable((Hashtable)entry);
 				}
-				else if(newHashTable is CubeCell)
+				else if(entry is CubeCell)
 				{
-					CubeCell cells = (CubeCell)newHashTable;
-					cells.MeasureValues.Clear();
+					CubeCell cell = (CubeCell)entry;
+					cell.MeasureValues.Clear();
 				}					
 			}
 		}
@@ -1201,41 +1201,41 @@ namespace PivotDataTable
 
 		/// <summary>
 		/// The new MeasureValue goes in at the same index in every cell, which keeps
-		/// MeasureValues[i] aligned with the same measure across cells. Its value is computed at
+		/// MeasureValues[i] aligned with the same measure across cell. Its value is computed at
 		/// once from the cell's rows.
 		/// </summary>
 		private void RecursiveInsertNewMeasureColumn(Hashtable hashTable, int index, Measure measure)
 		{
-			foreach(object newHashTable in hashTable.Values)
+			foreach(object entry in hashTable.Values)
 			{
-				if(newHashTable is System.Collections.Hashtable)
+				if(entry is System.Collections.Hashtable)
 				{
-					RecursiveInsertNewMeasureColumn((Hashtable)newHashTable, index, measure);
+					RecursiveInsertNewMeasureColumn((Hashtable)entry, index, measure);
 				}
-				else if(newHashTable is CubeCell)
+				else if(entry is CubeCell)
 				{
-					CubeCell cells = (CubeCell)newHashTable;
-					MeasureValue myMeasure = cells.MeasureValues.InsertMeasure(index, measure);
-					myMeasure.Value = CalculateMeasureValue(cells,myMeasure);
+					CubeCell cell = (CubeCell)entry;
+					MeasureValue myMeasure = cell.MeasureValues.InsertMeasure(index, measure);
+					myMeasure.Value = CalculateMeasureValue(cell,myMeasure);
 				}					
 			}
 		}
 
 		private void RecursiveRecalcMeasureColumn(Hashtable hashTable, int index, Measure measure)
 		{
-			foreach(object newHashTable in hashTable.Values)
+			foreach(object entry in hashTable.Values)
 			{
-				if(newHashTable is System.Collections.Hashtable)
+				if(entry is System.Collections.Hashtable)
 				{
-					RecursiveRecalcMeasureColumn((Hashtable)newHashTable, index, measure);
+					RecursiveRecalcMeasureColumn((Hashtable)entry, index, measure);
 				}
-				else if(newHashTable is CubeCell)
+				else if(entry is CubeCell)
 				{
-					CubeCell cells = (CubeCell)newHashTable;
+					CubeCell cell = (CubeCell)entry;
 					// This assumes every cell already has a MeasureValue at this index. A shorter
 					// list throws ArgumentOutOfRangeException.
-					MeasureValue myMeasure = cells.MeasureValues[index];
-					myMeasure.Value = CalculateMeasureValue(cells,myMeasure);                
+					MeasureValue myMeasure = cell.MeasureValues[index];
+					myMeasure.Value = CalculateMeasureValue(cell,myMeasure);                
 				}					
 		}
 		}
@@ -1261,18 +1261,18 @@ namespace PivotDataTable
 
 		private void RecursiveRemoveMeasureColumn(Hashtable hashTable, int index, Measure measure)
 		{
-			foreach(object newHashTable in hashTable.Values)
+			foreach(object entry in hashTable.Values)
 			{
-				if(newHashTable is System.Collections.Hashtable)
+				if(entry is System.Collections.Hashtable)
 				{
-					RecursiveRemoveMeasureColumn((Hashtable)newHashTable, index, measure);
+					RecursiveRemoveMeasureColumn((Hashtable)entry, index, measure);
 				}
-				else if(newHashTable is CubeCell)
+				else if(entry is CubeCell)
 				{
-					CubeCell cells = (CubeCell)newHashTable;
+					CubeCell cell = (CubeCell)entry;
 					// This removes by position in every cell, so the index must be the measure's
 					// position in every cell's list.
-					cells.MeasureValues.RemoveAt(index);					               
+					cell.MeasureValues.RemoveAt(index);					               
 				}					
 			}
 		}

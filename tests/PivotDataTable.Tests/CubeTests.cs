@@ -49,8 +49,8 @@ namespace PivotDataTable.Tests
 		public void DisabledValuesAreLeftOut()
 		{
 			PivotDataTableControl control = Sales.Control();
-			control.RowFields[1].Sorts["Wine"].IsEnabled = false;
-			control.PageFields[0].Sorts[(object)1998].IsEnabled = false;
+			control.RowFields[1].Keys["Wine"].IsEnabled = false;
+			control.PageFields[0].Keys[(object)1998].IsEnabled = false;
 			control.Cube.RefreshCubeFiltered();
 
 			Assert.Null(Sales.Find(control.Cube.RowItems, "Wine"));

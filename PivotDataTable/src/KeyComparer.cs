@@ -7,9 +7,9 @@ namespace PivotDataTable {
 	/// searched key (a KeyItem or a raw column value), in ascending or descending order. DBNull
 	/// sorts before every other value.
 	/// </summary>
-	internal class ToggleState : IComparer {
+	internal class KeyComparer : IComparer {
 		private bool ascending = true;
-		public ToggleState(bool ascending) {
+		public KeyComparer(bool ascending) {
 			this.ascending = ascending;
 		}
 		private static object GetValue(object o) {
