@@ -2190,7 +2190,7 @@ namespace PivotDataTable
 
             for (int i = 0; i < fieldCollection.Count; i++)
             {
-                CubeField field = (CubeField)fieldCollection[i];
+                CubeField field = fieldCollection[i];
                 Rectangle r = field.Bounds;
                 int toleranceWidth = r.Width / 3;
                 if (r.Contains(x, y))
@@ -3461,7 +3461,6 @@ namespace PivotDataTable
             private const int xlVAlignTop = -4160; // From documentation.
 
             private CubeView m_cube;
-            private int m_intRet;
             private object m_ExcelApp = null;
             private object m_ExcelWorkbooks = null;
             private object m_ExcelNewWorkbook = null;
@@ -3958,29 +3957,29 @@ namespace PivotDataTable
             {
                 if (m_ExcelCells != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelCells);
+                    Marshal.ReleaseComObject(m_ExcelCells);
                 }
                 if (m_ExcelActiveSheet != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelActiveSheet);
+                    Marshal.ReleaseComObject(m_ExcelActiveSheet);
                 }
                 if (m_ExcelAllWkSheets != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelAllWkSheets);
+                    Marshal.ReleaseComObject(m_ExcelAllWkSheets);
                 }
                 if (m_ExcelNewWorkbook != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelNewWorkbook);
+                    Marshal.ReleaseComObject(m_ExcelNewWorkbook);
                 }
                 if (m_ExcelWorkbooks != null)
                 {
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelWorkbooks);
+                    Marshal.ReleaseComObject(m_ExcelWorkbooks);
                 }
                 if (m_ExcelApp != null)
                 {
                     // don't save
                     ComInvoker.InvokeMethod(m_ExcelApp, "Quit");
-                    m_intRet = Marshal.ReleaseComObject(m_ExcelApp);
+                    Marshal.ReleaseComObject(m_ExcelApp);
                 }
             }
 

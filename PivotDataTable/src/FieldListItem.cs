@@ -26,7 +26,7 @@ namespace PivotDataTable {
 		public FieldListItem() {
 			InitializeComponent();
 			using(Graphics g = CreateGraphics()) {
-				Height = (int)Size.Ceiling(g.MeasureString("X", Font)).Height + 6;
+				Height = Size.Ceiling(g.MeasureString("X", Font)).Height + 6;
 			}
 		}
 		protected override void Dispose( bool disposing ) {

@@ -120,18 +120,14 @@ namespace PivotDataTable {
             // Page fields are laid out left to right at their minimum width; with exactly one
             // measure its header follows them on the same row.
             if (Cube.LayoutMetrics.PageLevels > 0) {
-                int left2;
-                Rectangle displayRect;
-                displayRect = this.PageArea;
-                left2 = displayRect.Left;
-                displayRect = this.PageArea;
-                int top2 = displayRect.Top;
+                int left = PageArea.Left;
+                int top = PageArea.Top;
                 foreach (CubeField field in Cube.PageFields) {
-                    field.Bounds = new Rectangle(left2, top2, field.MinWidth, pageFieldsHeight);
-                    left2 += field.MinWidth;
+                    field.Bounds = new Rectangle(left, top, field.MinWidth, pageFieldsHeight);
+                    left += field.MinWidth;
                 }
                 if (Cube.Measures.Count == 1) {
-                    Cube.Measures.Bounds = new Rectangle(left2, top2, Cube.Measures[0].TotalWidth, pageFieldsHeight);
+                    Cube.Measures.Bounds = new Rectangle(left, top, Cube.Measures[0].TotalWidth, pageFieldsHeight);
                 }
             }
 
@@ -144,19 +140,15 @@ namespace PivotDataTable {
             // minimum width; several measures laid out as columns get a header after them at the
             // default width.
             if (Cube.LayoutMetrics.ColumnLevels > 0) {
-                int left2;
-                Rectangle displayRect;
-                displayRect = this.ColumnFieldArea;
-                left2 = displayRect.Left;
-                displayRect = this.ColumnFieldArea;
-                int top4 = displayRect.Top;
+                int left = ColumnFieldArea.Left;
+                int top = ColumnFieldArea.Top;
                 foreach (CubeField field in this.m_Cube.ColumnFields) {
-                    field.Bounds = new Rectangle(left2, top4, field.MinWidth, this.m_Cube.RowHeight);
-                    left2 += field.MinWidth;
+                    field.Bounds = new Rectangle(left, top, field.MinWidth, this.m_Cube.RowHeight);
+                    left += field.MinWidth;
                 }
 
                 if (Cube.Measures.Count > 1 && Cube.Measures.Orientation == FieldOrientation.Column) {
-                    Cube.Measures.Bounds = new Rectangle(left2, top4, Cube.Measures.DefaultWidth, Cube.RowHeight);
+                    Cube.Measures.Bounds = new Rectangle(left, top, Cube.Measures.DefaultWidth, Cube.RowHeight);
                 }
             }
 
@@ -168,18 +160,14 @@ namespace PivotDataTable {
             // Row field headers use each field's Width, the same values summed into
             // rowFieldsWidth, so they end exactly at the row divider.
             if (Cube.LayoutMetrics.RowLevels > 0) {
-                int left2;
-                Rectangle displayRect;
-                displayRect = this.RowFieldArea;
-                left2 = displayRect.Left;
-                displayRect = this.RowFieldArea;
-                int top3 = displayRect.Top;
+                int left = RowFieldArea.Left;
+                int top = RowFieldArea.Top;
                 foreach (CubeField field in Cube.RowFields) {
-                    field.Bounds = new Rectangle(left2, top3, field.Width, Cube.RowHeight);
-                    left2 += field.Width;
+                    field.Bounds = new Rectangle(left, top, field.Width, Cube.RowHeight);
+                    left += field.Width;
                 }
                 if (Cube.Measures.Count > 1 && Cube.Measures.Orientation == FieldOrientation.Row) {
-                    Cube.Measures.Bounds = new Rectangle(left2, top3, Cube.Measures.CurrentWidth, this.Cube.RowHeight);
+                    Cube.Measures.Bounds = new Rectangle(left, top, Cube.Measures.CurrentWidth, this.Cube.RowHeight);
                 }
             }
 

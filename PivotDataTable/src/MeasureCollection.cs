@@ -312,8 +312,7 @@ namespace PivotDataTable
 				// height, flush with the right edge.
 				boundsCopy.Inflate(-2, -2);
 				int sizeHeight = boundsCopy.Height;
-				Rectangle rect = new Rectangle(boundsCopy.Right - sizeHeight, boundsCopy.Top, sizeHeight, sizeHeight);
-				return rect;
+				return new Rectangle(boundsCopy.Right - sizeHeight, boundsCopy.Top, sizeHeight, sizeHeight);
 			}
 		}
 

@@ -101,7 +101,7 @@ namespace PivotDataTable
 				return rootField;
 			}
 			else
-				return (CubeField)this.Fields[nLevel - 1];
+				return this.Fields[nLevel - 1];
 		}
 		#endregion
 
@@ -219,7 +219,7 @@ namespace PivotDataTable
 				nX++;
 				for (int i = 0; i < oRec.SubItems.Count; i++)
 				{
-					CubeItem oChild = (CubeItem)oRec.SubItems[i];
+					CubeItem oChild = oRec.SubItems[i];
 					int nSize = this.CalculateRecordRectangle(oChild, nX, nY, oRecords);
 					nRecordCY += nSize;
 					nY += nSize;
@@ -235,8 +235,7 @@ namespace PivotDataTable
 				oRecords.Add(oRec);
 			}
 
-			Rectangle r = new Rectangle(nRecordX, nRecordY, nRecordCX, nRecordCY);
-			oRec.Bounds = r;
+			oRec.Bounds = new Rectangle(nRecordX, nRecordY, nRecordCX, nRecordCY);
 
 			return nRecordCY;
 		}

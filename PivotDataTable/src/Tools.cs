@@ -455,7 +455,6 @@ namespace PivotDataTable
 	public class CubeField
 	{
 		// Fields
-		private int direction = 0;
 		private PivotLayout dimension;
 		private DataColumn dataColumn;
 		private int position = 0;
@@ -577,8 +576,7 @@ namespace PivotDataTable
 			// minus 4, for the drop button. For example, text 40 with RowHeight 20 gives
 			// 40+6+16=62.
 			int gutter = Cube.RowHeight-4;
-			int width = Size.Ceiling(D.MeasureString(this.DataColumn.ColumnName, Cube.Font)).Width + 2 +4 + gutter;
-			return width;
+			return Size.Ceiling(D.MeasureString(this.DataColumn.ColumnName, Cube.Font)).Width + 2 +4 + gutter;
 		}
 
 		internal int MinWidth
@@ -625,8 +623,7 @@ namespace PivotDataTable
 				Rectangle rect = Bounds;
 				rect.Inflate(-2,-2);
 				int side = rect.Height;
-				Rectangle r = new Rectangle(rect.Right-side,rect.Top,side,side);
-				return r;
+				return new Rectangle(rect.Right-side,rect.Top,side,side);
 			}
 		}
 
@@ -1028,8 +1025,7 @@ namespace PivotDataTable
 						return null;
 					hashTable = h;
 				}
-				CubeCell cell = (CubeCell)hashTable[items[items.Length-1]];
-				return cell;
+				return (CubeCell)hashTable[items[items.Length-1]];
 			}
 		}
 
