@@ -1842,7 +1842,7 @@ namespace PivotDataTable
 
         protected override void OnMouseWheel(MouseEventArgs e)
         {
-            int delta = e.Delta / 120;
+            int delta = e.Delta / SystemInformation.MouseWheelScrollDelta;
             int value = vScrollBar.Value - delta;
             if (value < 0)
             {
@@ -3150,7 +3150,7 @@ namespace PivotDataTable
 
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
-            if (e.KeyChar == (char)27)
+            if (e.KeyChar == (char)Keys.Escape)
             {
                 DragItem = null;
                 Capture = false;

@@ -68,11 +68,11 @@ namespace PivotDataTable
 		/// <summary>
 		/// White
 		/// </summary>
-		public static Color WhiteShade			{ get { return Color.FromArgb(-1); } }
+		public static Color WhiteShade			{ get { return Color.White; } }
 		/// <summary>
 		/// Grey
 		/// </summary>
-		public static Color GrayShade			{ get { return Color.FromArgb(-8355712); } }
+		public static Color GrayShade			{ get { return Color.Gray; } }
 		/// <summary>
 		/// Control Grey
 		/// </summary>
@@ -93,11 +93,11 @@ namespace PivotDataTable
 		/// <summary>
 		/// Grey
 		/// </summary>
-		public static Color GrayShadeAlt		{ get { return Color.FromArgb(-8355712); } }
+		public static Color GrayShadeAlt		{ get { return Color.Gray; } }
 		/// <summary>
 		/// White
 		/// </summary>
-		public static Color WhiteShadeAlt		{ get { return Color.FromArgb(-1); } }
+		public static Color WhiteShadeAlt		{ get { return Color.White; } }
 		#region public static void DrawBorder(Graphics g,Rectangle r,Border3DStyle style) Zeichnet ein Kästchen im Null-Look-Stil
 		/// <summary>
 		/// Zeichnet einen 3D Null-Style Rahmen
